@@ -1308,7 +1308,7 @@ public class LevelDataMapUtil : MonoBehaviour
 	}
 
 	//增加目标最大值，当前收集
-	public void addCollectTargetNum (string strTileTag, int collectOffset, int maxOffset)
+	public void addCollectTargetNum (string strTileTag, int collectOffset, int maxOffset = 0)
 	{
 		string targetKey = LevelTargetInfoLoader.getInstance ().getTargetKeyByTag (strTileTag);
 		int nListCount = m_targetInfoList.Count;

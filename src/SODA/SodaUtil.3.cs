@@ -1,9 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
-using Parse;
 
 using UnityEngine;
-using SimpleJSONNet;
 
 namespace SODA
 {
