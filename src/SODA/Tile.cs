@@ -87,21 +87,109 @@ namespace SODA
 			return string.Empty;
 		}
 
+		// Seconds a falling piece takes to cross one cell.
+		const float DropTimePerCell = 0.08f;
+
+		/// <summary>
+		/// A piece may fall unless it is being removed, is held by a net, net terrain or trans
+		/// cover, or is a fixed piece (rainbow cake, pretzel).
+		/// </summary>
 		public bool canDrop ()
 		{
-			// gap: swap
-			return false;
+			if (m_bIsNeedRemove || !m_bGridElemFlag) {
+				return false;
+			}
+			if (m_strTag == MapBlockItemTag.RAINBOWCAKE || m_strTag == MapBlockItemTag.PRETZEL) {
+				return false;
+			}
+			int key = (int)(SodaUtil.m_tileMapInstance.MapSize.x * m_nRow + m_nCol);
+			string[] covers = { TileLayerNames.NET, TileLayerNames.NETTERRAIN, TileLayerNames.TRANS };
+			foreach (string strLayer in covers) {
+				TileLayer layer = SodaUtil.getLayerByName (strLayer);
+				if (layer != null && layer.Tiles [key] != null) {
+					return false;
+				}
+			}
+			return true;
 		}
 
+		/// <summary>
+		/// Moves the piece along its fall path, in memory, to the last of the free cells that
+		/// follow its cell, and adds the world position of each cell passed to m_dropPath. nRow and
+		/// nCol get the new cell. Returns whether the piece moved.
+		/// </summary>
 		public bool initDropPath (ref int nRow, ref int nCol, bool b)
 		{
-			// gap: swap
-			return false;
+			List<Tile> listDir;
+			TileMap tileMap = SodaUtil.m_tileMapInstance;
+			if (!tileMap.m_dictTilesDir.TryGetValue (m_dirTag, out listDir)) {
+				return false;
+			}
+			int nRowCur = nRow;
+			int nColCur = nCol;
+			int nIndex = listDir.FindIndex (t => t.m_nRow == nRowCur && t.m_nCol == nColCur);
+			if (nIndex < 0) {
+				return false;
+			}
+			TileLayer elemLayer = SodaUtil.getLayerByName (TileLayerNames.ELEM);
+			int nTo = nIndex;
+			while (nTo + 1 < listDir.Count) {
+				Tile next = listDir [nTo + 1];
+				int nextKey = (int)(tileMap.MapSize.x * next.m_nRow + next.m_nCol);
+				if (elemLayer.Tiles [nextKey] != null || !SodaUtil.isCanDropGrid (next.m_nRow, next.m_nCol)) {
+					break;
+				}
+				nTo++;
+				m_dropPath.Add (SodaUtil.GetGridIndexPosInWorldSpace (new Vector2 (next.m_nCol, next.m_nRow)));
+			}
+			if (nTo == nIndex) {
+				return false;
+			}
+			elemLayer.Tiles [(int)(tileMap.MapSize.x * nRow + nCol)] = null;
+			nRow = listDir [nTo].m_nRow;
+			nCol = listDir [nTo].m_nCol;
+			m_nRow = nRow;
+			m_nCol = nCol;
+			elemLayer.Tiles [(int)(tileMap.MapSize.x * nRow + nCol)] = this;
+			return true;
 		}
 
+		/// <summary>
+		/// Animates the piece along m_dropPath. Without bPathReady the path is first extended from
+		/// the piece's cell, as for a new piece that has just entered at the head of its path.
+		/// </summary>
 		public void drop (bool bPathReady = false)
 		{
-			// gap: swap
+			if (!bPathReady) {
+				int nRow = m_nRow;
+				int nCol = m_nCol;
+				initDropPath (ref nRow, ref nCol, true);
+			}
+			if (m_dropPath.Count == 0) {
+				return;
+			}
+			List<Vector3> points = new List<Vector3> ();
+			Vector3 from = gameObject.transform.position;
+			float fLength = 0f;
+			foreach (Vector2 to in m_dropPath) {
+				float fStep = Vector2.Distance (from, to);
+				if (fStep <= 0f) {
+					continue;
+				}
+				points.Add (from);
+				points.Add (from);
+				points.Add (to);
+				points.Add (to);
+				fLength += fStep;
+				from = to;
+			}
+			m_bStableFlag = false;
+			LTBezierPath path = new LTBezierPath (points.ToArray ());
+			LeanTween.move (gameObject, path.pts, Mathf.Max (fLength, 1f) * DropTimePerCell).setOnComplete (() => {
+				m_dropPath.Clear ();
+				m_bStableFlag = true;
+				SodaUtil.m_tileMapInstance.m_bPlayLandedSound = true;
+			});
 		}
 
 		/// <summary>
