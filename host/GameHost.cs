@@ -48,6 +48,8 @@ namespace Host
 				GameObject map = new GameObject (strName);
 				map.transform.SetParent (root.transform);
 				map.AddComponent<TileMap> ();
+				// The level activates the maps it plays.
+				map.SetActive (false);
 			}
 			GameObject mask = new GameObject ("BigBoardMoveMask");
 			mask.SetActive (false);
@@ -75,7 +77,7 @@ namespace Host
 				return map.m_bShowGameOverUI;
 			}
 			return map.m_enumGameStatus == enumGameStatus.STATUS_RUNNING && map.m_bGridStableFlag && map.m_fStableTime >= StableSeconds
-				&& !map.m_bUseFishPropTime && !map.m_bBigBoardMovingFlag
+				&& !map.m_bUseFishPropTime && !map.m_bBigBoardMovingFlag && UI.m_bTargetPreviewShown
 				&& !Level.m_bWaitingPlayNextSubLevel && !Level.m_bSwitchSubLevelFlag;
 		}
 

@@ -255,13 +255,20 @@ namespace SODA
 			return dirTile.m_dirTag;
 		}
 
+		private static bool isInCurWindow (int nRow, int nCol)
+		{
+			return nCol >= m_tileMapInstance.getSubBoardStartX () && nCol < m_tileMapInstance.getSubBoardEndX ()
+				&& nRow >= m_tileMapInstance.getSubBoardStartY () && nRow < m_tileMapInstance.getSubBoardEndY ();
+		}
+
 		/// <summary>
-		/// The same-kind neighbour of tile at the given offset inside the current window, or null.
+		/// The same-kind neighbour of tile at a cell, or null. Runs stay inside the current window;
+		/// a tile outside it (a big board being filled) is matched over the whole map.
 		/// </summary>
 		private static Tile getSameKindTile (Tile tile, int nRow, int nCol)
 		{
-			if (nCol < m_tileMapInstance.getSubBoardStartX () || nCol >= m_tileMapInstance.getSubBoardEndX ()
-				|| nRow < m_tileMapInstance.getSubBoardStartY () || nRow >= m_tileMapInstance.getSubBoardEndY ()) {
+			bool bInside = isInCurWindow (tile.m_nRow, tile.m_nCol) ? isInCurWindow (nRow, nCol) : isInMap (nRow, nCol);
+			if (!bInside) {
 				return null;
 			}
 			Tile other = getLayerTile (getLayerByName ("elem"), getGridKey (nRow, nCol));
