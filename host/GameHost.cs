@@ -196,7 +196,11 @@ namespace Host
 			StringBuilder sb = new StringBuilder ();
 			int nWidth = (int)map.MapSize.x;
 			int nHeight = (int)map.MapSize.y;
-			sb.AppendFormat ("map {0} ({1}x{2})\n", map.gameObject.name, nWidth, nHeight);
+			sb.AppendFormat ("map {0} ({1}x{2}), {3} of {4}\n", map.gameObject.name, nWidth, nHeight, Level.m_nCurMapIndex + 1, Level.m_nTotalSubLevelNum);
+			if (map.m_bBigBoardFlag) {
+				sb.AppendFormat ("window {0} of {1}: cols {2}-{3}, rows {4}-{5}\n", map.m_nCurSubBoardIndex + 1, map.m_listSubBoardInfos.Count,
+					map.getSubBoardStartX (), map.getSubBoardEndX () - 1, map.getSubBoardStartY (), map.getSubBoardEndY () - 1);
+			}
 			TileLayer elemLayer = SodaUtil.getLayerByName (TileLayerNames.ELEM);
 			for (int nRow = nHeight - 1; nRow >= 0; nRow--) {
 				sb.AppendFormat ("{0,2} ", nRow);

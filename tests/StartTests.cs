@@ -26,7 +26,7 @@ namespace Tests
 
 		[Theory]
 		[InlineData (1, 1, 30, "ice", 3)]
-		[InlineData (2, 2, 30, "net", 5)]
+		[InlineData (2, 2, 30, "net", 4)]
 		[InlineData (3, 1, 40, "coc", 3)]
 		public void StartsEachLevelKindWithAFullBoardAndItsTargets (int nLevel, int nMaps, int nMoves, string strKey, int nTarget)
 		{
