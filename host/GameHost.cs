@@ -48,6 +48,9 @@ namespace Host
 				GameObject map = new GameObject (strName);
 				map.transform.SetParent (root.transform);
 				map.AddComponent<TileMap> ();
+				// As in the scene, only the first map is active; LevelDataMapUtil activates the
+				// others as their stage starts. An active unused map runs the board's Update too.
+				map.SetActive (strName == "Tile Map");
 			}
 			GameObject mask = new GameObject ("BigBoardMoveMask");
 			mask.SetActive (false);
