@@ -179,6 +179,13 @@ namespace Host
 				break;
 			case "show":
 				break;
+			case "playon":
+				if (UI.m_strOpenPanel != "outMove") {
+					throw new ArgumentException ("no out-of-moves panel is open");
+				}
+				UI.OnPlayOnButton ();
+				Settle ();
+				break;
 			case "quit":
 				return false;
 			default:
@@ -230,6 +237,12 @@ namespace Host
 			}
 			sb.AppendFormat ("targets{0}\n", targets);
 			sb.AppendFormat ("status {0}\n", map.m_enumGameStatus);
+			if (UI.m_strOpenPanel == "levelComplete") {
+				sb.AppendFormat ("panel levelComplete stars {0} score {1}\n", UI.m_nStars, UI.m_nScore);
+			} else if (UI.m_strOpenPanel == "outMove") {
+				sb.AppendFormat ("panel outMove{0}\n", UI.m_bMiceRunAway ? " (gingerman escaped)" : "");
+			}
+			sb.AppendFormat ("saved best {0} maxPassed {1}\n", DBHandler.instance.GetScore (Level.m_nLevelID), DBHandler.instance.GetMaxPassedLevel ());
 			return sb.ToString ();
 		}
 	}
