@@ -48,6 +48,9 @@ namespace Host
 				GameObject map = new GameObject (strName);
 				map.transform.SetParent (root.transform);
 				map.AddComponent<TileMap> ();
+				// The stage maps wait inactive until the level switches to them (LevelDataMapUtil
+				// activates the map it runs); an active one would run its Update on the current board.
+				map.SetActive (strName == "Tile Map");
 			}
 			GameObject mask = new GameObject ("BigBoardMoveMask");
 			mask.SetActive (false);
