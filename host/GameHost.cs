@@ -171,6 +171,11 @@ namespace Host
 			case "swap":
 				Swap (int.Parse (words [1]), int.Parse (words [2]), words [3]);
 				break;
+			case "item":
+				// The booster button on the UI, then a press and release on the cell.
+				UI.OnGameItemButton (words [1]);
+				Press (int.Parse (words [2]), int.Parse (words [3]), CellScreenPos (int.Parse (words [2]), int.Parse (words [3])));
+				break;
 			case "middle":
 				Middle (int.Parse (words [1]), int.Parse (words [2]));
 				break;
@@ -229,6 +234,9 @@ namespace Host
 				targets.AppendFormat (" {0} {1}/{2}", info.key, info.collectCount, info.targetCount);
 			}
 			sb.AppendFormat ("targets{0}\n", targets);
+			sb.AppendFormat ("boosters {0} {1} {2} {3}{4}\n", Config.GAMEITEM_KEY [0], UI.getGameItemNum (Config.GAMEITEM_KEY [0]),
+				Config.GAMEITEM_KEY [1], UI.getGameItemNum (Config.GAMEITEM_KEY [1]),
+				UI.getCurGameItemKey () == string.Empty ? "" : " selected " + UI.getCurGameItemKey ());
 			sb.AppendFormat ("status {0}\n", map.m_enumGameStatus);
 			return sb.ToString ();
 		}

@@ -5,7 +5,8 @@ namespace SODA
 {
 	/// <summary>
 	/// The game scene UI, a component on the "Canvas" GameObject. It holds what the game gives it
-	/// (moves, targets, progress, open panel, selected booster) so a host can show or print it.
+	/// (moves, targets, progress, open panel, selected booster and boosters left) so a host can show
+	/// or print it.
 	/// The target list is the game's own list object, so its counts are always current.
 	/// </summary>
 	public class GameSceneUIScript : MonoBehaviour
@@ -23,6 +24,13 @@ namespace SODA
 
 		// The selected booster key, string.Empty when none is selected.
 		public string m_strCurGameItemKey = string.Empty;
+
+		// Boosters left per key: each starts with GameItemStartNum and a fired one is spent.
+		public const int GameItemStartNum = 3;
+		private Dictionary<string, int> m_dictGameItemNum = new Dictionary<string, int> {
+			{ Config.GAMEITEM_KEY [0], GameItemStartNum },
+			{ Config.GAMEITEM_KEY [1], GameItemStartNum }
+		};
 
 		// One child GameObject of the canvas per target key.
 		private Dictionary<string, GameObject> m_dictTargetGO = new Dictionary<string, GameObject> ();
@@ -101,11 +109,23 @@ namespace SODA
 		}
 
 		/// <summary>
-		/// A booster button: selects the booster of that key.
+		/// A booster button: selects the booster of that key when one is left.
 		/// </summary>
 		public void OnGameItemButton (string key)
 		{
-			m_strCurGameItemKey = key;
+			if (getGameItemNum (key) > 0) {
+				m_strCurGameItemKey = key;
+			}
+		}
+
+		/// <summary>
+		/// Boosters of the key left; 0 for a key that is not a booster.
+		/// </summary>
+		public int getGameItemNum (string key)
+		{
+			int nNum = 0;
+			m_dictGameItemNum.TryGetValue (key, out nNum);
+			return nNum;
 		}
 
 		public string getCurGameItemKey ()
@@ -114,10 +134,11 @@ namespace SODA
 		}
 
 		/// <summary>
-		/// The selected booster has fired: the selection ends. No booster stock is kept.
+		/// The selected booster has fired: one of it is spent and the selection ends.
 		/// </summary>
 		public void useGameItem ()
 		{
+			m_dictGameItemNum [m_strCurGameItemKey]--;
 			m_strCurGameItemKey = string.Empty;
 		}
 

@@ -9,9 +9,12 @@ namespace SODA
 	/// </summary>
 	public partial class SodaUtil
 	{
+		/// <summary>
+		/// Shows the marker of the selected booster over the aimed cell at pos.
+		/// </summary>
 		public static BoosterEffectObj useGameItemSelEffect (Vector3 pos, string strGameItemKey)
 		{
-			return null; // gap: boosters
+			return BoosterEffectObj.CreateAndShow (pos, strGameItemKey);
 		}
 	}
 }
