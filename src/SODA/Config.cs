@@ -88,14 +88,12 @@ namespace SODA
 		}
 
 		/// <summary>
-		/// Names of the level's file variants under Resources/levels/; empty when the level has
-		/// no row.
+		/// Names of the level's file variants under Resources/levels/. A level with no row names
+		/// its first file, so that a missing file falls back as InitCreate expects.
 		/// </summary>
 		public static List<string> getLevelNamesByLevelID (int nLevelID)
 		{
 			LEVELINFO info = getLevelInfo (nLevelID);
-			// A level with no row names its first file, so that a missing file falls back as
-			// InitCreate expects.
 			if (info == null) {
 				return new List<string> { nLevelID + "_1" };
 			}
