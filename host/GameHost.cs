@@ -48,6 +48,9 @@ namespace Host
 				GameObject map = new GameObject (strName);
 				map.transform.SetParent (root.transform);
 				map.AddComponent<TileMap> ();
+				// As in the scene: only the first map is active; the level code activates the
+				// others it uses. An active unused map would run the board logic as well.
+				map.SetActive (strName == "Tile Map");
 			}
 			GameObject mask = new GameObject ("BigBoardMoveMask");
 			mask.SetActive (false);
@@ -200,7 +203,7 @@ namespace Host
 				sb.AppendFormat ("{0,2} ", nRow);
 				for (int nCol = 0; nCol < nWidth; nCol++) {
 					Tile tile = elemLayer.Tiles [nRow * nWidth + nCol];
-					sb.Append ((tile == null ? "." : tile.m_strTag).PadRight (11));
+					sb.Append ((tile == null ? "." : tile.m_strTag).PadRight (13));
 				}
 				sb.Append ('\n');
 			}
