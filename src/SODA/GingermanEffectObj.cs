@@ -3,6 +3,9 @@ using UnityEngine;
 
 namespace SODA
 {
+	/// <summary>
+	/// The animations a GingermanEffectObj plays.
+	/// </summary>
 	public enum enumGingermanEffectType
 	{
 		EnumGingermanEffectType_Jump
@@ -30,10 +33,13 @@ namespace SODA
 			return effect;
 		}
 
+		/// <summary>
+		/// Jump: the figure pops up to 1.3 times its size and back.
+		/// </summary>
 		public void playGingermanEffect (enumGingermanEffectType effectType)
 		{
-			// gap: collect
 			m_effectType = effectType;
+			LeanTween.scale (gameObject, new Vector3 (1.3f, 1.3f, 1f), 0.1f).setRepeat (2).setLoopPingPong ();
 		}
 
 		public GameObject getEffectGO ()

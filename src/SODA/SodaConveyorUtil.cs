@@ -1,20 +1,29 @@
-using UnityEngine;
+using System.Collections.Generic;
 
 namespace SODA
 {
 	/// <summary>
-	/// Conveyor belt rules: after each completed move the belt contents move one step.
+	/// Conveyor belts, the "conveyor" layer: the cells of one tag form one belt, in m_nFallIndex
+	/// order, and after each completed move the pieces on a belt move one cell on, the piece on
+	/// the last cell round to the first. A belt with an empty or busy cell waits.
 	/// </summary>
 	public static class SodaConveyorUtil
 	{
+		public const string CONVEYOR = "conveyor";
+
+		// The belts of the current map, set up by initConveyors.
+		static List<List<Grid>> s_belts = new List<List<Grid>> ();
+
 		public static void initConveyors (TileMap map)
 		{
-			// gap: collect
+			s_belts = SodaUtil.getLayerPaths (CONVEYOR);
 		}
 
 		public static void updateConveyors (TileMap map)
 		{
-			// gap: collect
+			foreach (List<Grid> belt in s_belts) {
+				SodaUtil.shiftTilesAlongGrids (belt);
+			}
 		}
 	}
 }

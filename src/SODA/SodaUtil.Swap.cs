@@ -12,6 +12,7 @@ namespace SODA
 	{
 		/// <summary>
 		/// Marks a tile of any layer for removal; a net over a matched piece takes the hit instead.
+		/// A piece marked by a match (remove type 31) also hits what lies under and next to it.
 		/// </summary>
 		public static void markTileNeedRemove (ref Tile tile)
 		{
@@ -22,6 +23,13 @@ namespace SODA
 				return;
 			}
 			tile.m_bIsNeedRemove = true;
+			if (tile.m_nRemoveType == 31) {
+				// A matched piece cracks the ice under it (the blockers job's rule; marking twice
+				// does nothing) and catches the birds and gingermen next to it.
+				Tile ice = getLayerTile (getLayerByName ("ice"), getGridKey (tile.m_nRow, tile.m_nCol));
+				markTileNeedRemove (ref ice);
+				catchNextToMatch (tile);
+			}
 		}
 
 		/// <summary>

@@ -247,19 +247,30 @@ namespace SODA
 			// gap: specials
 		}
 
+		/// <summary>
+		/// Idle animation of a gingerman: it breathes (a slow stretch up and back, for ever).
+		/// </summary>
 		public void playGingermanBreath ()
 		{
-			// gap: collect
+			LeanTween.scale (gameObject, new Vector3 (1f, 1.06f, 1f), 0.8f).setLoopPingPong ();
 		}
 
+		/// <summary>
+		/// Idle animation of an elem bear: it breathes (a slow swell and back, for ever).
+		/// </summary>
 		public void playElemBearbreath ()
 		{
-			// gap: collect
+			LeanTween.scale (gameObject, new Vector3 (1.05f, 1.05f, 1f), 1f).setLoopPingPong ();
 		}
 
+		/// <summary>
+		/// A wheel tile sits at the centre of the 2x2 cells it turns, its anchor cell and the ones
+		/// below and to the right (TileMap.initWheels).
+		/// </summary>
 		public void playWheelDefaultAction ()
 		{
-			// gap: collect
+			Vector2 pos = SodaUtil.GetGridIndexPosInWorldSpace (new Vector2 (m_nCol + 0.5f, m_nRow - 0.5f));
+			gameObject.transform.position = new Vector3 (pos.x, pos.y, gameObject.transform.position.z);
 		}
 	}
 }
