@@ -218,7 +218,7 @@ namespace Host
 				sb.AppendFormat ("{0,2} ", nRow);
 				for (int nCol = 0; nCol < nWidth; nCol++) {
 					Tile tile = elemLayer.Tiles [nRow * nWidth + nCol];
-					sb.Append ((tile == null ? "." : tile.m_strTag).PadRight (11));
+					sb.Append ((tile == null ? "." : tile.m_strTag).PadRight (13));
 				}
 				sb.Append ('\n');
 			}
