@@ -48,6 +48,9 @@ namespace Host
 				GameObject map = new GameObject (strName);
 				map.transform.SetParent (root.transform);
 				map.AddComponent<TileMap> ();
+				// As in the game scene, only the first map runs until a stage switch activates another;
+				// an active spare map would run its own Update on the same board.
+				map.SetActive (strName == "Tile Map");
 			}
 			GameObject mask = new GameObject ("BigBoardMoveMask");
 			mask.SetActive (false);
@@ -75,7 +78,7 @@ namespace Host
 				return map.m_bShowGameOverUI;
 			}
 			return map.m_enumGameStatus == enumGameStatus.STATUS_RUNNING && map.m_bGridStableFlag && map.m_fStableTime >= StableSeconds
-				&& !map.m_bUseFishPropTime && !map.m_bBigBoardMovingFlag
+				&& !map.m_bUseFishPropTime && !map.m_bCheckUseProp5 && !map.m_bTwoProp5Time && !map.m_bBigBoardMovingFlag
 				&& !Level.m_bWaitingPlayNextSubLevel && !Level.m_bSwitchSubLevelFlag;
 		}
 
