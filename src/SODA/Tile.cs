@@ -231,10 +231,13 @@ namespace SODA
 			return m_strTag.Contains ("_bottle");
 		}
 
+		/// <summary>
+		/// A prop that can still be set off where it stands: it is one, and it could move (it is
+		/// not being removed and no net, net terrain or trans holds it).
+		/// </summary>
 		public bool isCanMoveProp ()
 		{
-			// gap: specials
-			return false;
+			return m_enumPropType != enumPROPTYPE.PropType_NULL && canDrop ();
 		}
 
 		public bool isGingerman ()
@@ -242,9 +245,16 @@ namespace SODA
 			return m_strTag.Contains ("elem") && m_strTag.Contains ("man");
 		}
 
+		/// <summary>
+		/// A colour bomb breathes: its scale pulses slowly for as long as it lives. Other pieces
+		/// keep still (a new 2T already pulses, by TileMap.scaleTileAnimation).
+		/// </summary>
 		public void play5Elementbreath ()
 		{
-			// gap: specials
+			if (m_strTag != "elem_5") {
+				return;
+			}
+			LeanTween.scale (gameObject, new Vector3 (1.1f, 1.1f, 1f), 0.6f).setLoopPingPong ();
 		}
 
 		public void playGingermanBreath ()
