@@ -1,0 +1,173 @@
+using System.Collections.Generic;
+using System.Linq;
+using Host;
+using SODA;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+	/// <summary>
+	/// Special pieces on the shipped levels 4 (a shape of each kind) and 41 (pairs of special
+	/// pieces): made from their shapes, fired when matched or hit, and the combinations of two.
+	/// </summary>
+	public class SpecialsTests
+	{
+		static Tile At (GameHost host, int nRow, int nCol)
+		{
+			return host.Map.m_dictTileLayers ["elem"].Tiles [nRow * 9 + nCol];
+		}
+
+		// The pieces now on the board that the spec picks: "all", a colour ("elem5"), or rows and
+		// columns ("r0 c1").
+		static List<Tile> Pick (GameHost host, string strSpec)
+		{
+			List<Tile> tiles = new List<Tile> ();
+			string[] words = strSpec.Split (' ');
+			for (int r = 0; r < 9; r++) {
+				for (int c = 0; c < 9; c++) {
+					Tile tile = At (host, r, c);
+					if (tile != null && (strSpec == "all" || strSpec == tile.m_strSamekindSubTag
+						|| words.Contains ("r" + r) || words.Contains ("c" + c))) {
+						tiles.Add (tile);
+					}
+				}
+			}
+			return tiles;
+		}
+
+		// A piece that has left the board is destroyed.
+		static void AssertGone (IEnumerable<Tile> tiles)
+		{
+			Assert.All (tiles, t => Assert.True (t == null, "still on the board: " + t));
+		}
+
+		static int Played (string strClip)
+		{
+			return AudioSource.playedClips.Count (s => s == strClip);
+		}
+
+		[Fact]
+		public void FourInALineMakesALinePieceThatClearsItsColumnWhenMatched ()
+		{
+			GameHost host = GameHost.Start (4, 1);
+			host.Execute ("swap 1 2 down");
+			Assert.Equal ("elem1_4V", TestBoard.TagAt (host, 0, 2));
+			Assert.Contains ("elem1_4V", host.Show ());
+			List<Tile> column = Pick (host, "c2");
+			host.Execute ("swap 1 3 down");
+			AssertGone (column);
+		}
+
+		[Theory]
+		[InlineData (4, "swap 0 8 left", 0, 7, "elem2_T", enumPROPTYPE.PropType_T, "elem2")]
+		[InlineData (4, "swap 5 2 left", 4, 1, "elem3_fish", enumPROPTYPE.PropType_FISH, "elem3")]
+		[InlineData (4, "swap 7 6 down", 6, 6, "elem_5", enumPROPTYPE.PropType_5, "")]
+		[InlineData (41, "swap 2 7 right", 0, 8, "elem4_4H", enumPROPTYPE.PropType_4H, "elem4")]
+		public void EachShapeMakesItsKind (int nLevel, string strSwap, int nRow, int nCol, string strTag, enumPROPTYPE propType, string strColour)
+		{
+			GameHost host = GameHost.Start (nLevel, 1);
+			host.Execute (strSwap);
+			Tile prop = At (host, nRow, nCol);
+			Assert.Equal (strTag, prop.m_strTag);
+			Assert.Equal (propType, prop.m_enumPropType);
+			Assert.Equal (strColour, prop.m_strSamekindSubTag);
+		}
+
+		[Fact]
+		public void MatchedTBlastsTwiceAndLeaves ()
+		{
+			GameHost host = GameHost.Start (4, 1);
+			host.Execute ("swap 0 8 left");
+			List<Tile> square = Pick (host, "r0 r1").Where (t => t.m_nCol >= 6).ToList ();
+			int nBlasts = Played ("colorBomb");
+			host.Execute ("swap 1 6 down");
+			Assert.Equal (2, Played ("colorBomb") - nBlasts);
+			AssertGone (square);
+			Assert.DoesNotContain (Pick (host, "all"), t => t.m_enumPropType == enumPROPTYPE.PropType_2T);
+		}
+
+		[Fact]
+		public void MatchedFishHitsTheNearestGoalAndLeaves ()
+		{
+			GameHost host = GameHost.Start (4, 1);
+			host.Execute ("swap 5 2 left");
+			Tile fish = At (host, 4, 1);
+			host.Execute ("swap 5 0 right");
+			Assert.True (fish == null);
+			Assert.Equal ("ice1", host.Map.m_dictTileLayers ["ice"].Tiles [8 * 9 + 0].m_strTag);
+			Assert.False (host.Map.m_bUseFishPropTime);
+		}
+
+		[Theory]
+		[InlineData ("swap 0 0 right", "r0 c1")]
+		[InlineData ("swap 2 3 right", "r1 r2 r3 c3 c4 c5")]
+		[InlineData ("swap 4 7 right", "elem5")]
+		[InlineData ("swap 7 0 right", "all")]
+		[InlineData ("swap 5 2 right", "c4")]
+		public void SwappedPairFiresItsCombination (string strSwap, string strCleared)
+		{
+			GameHost host = GameHost.Start (41, 1);
+			string[] words = strSwap.Split (' ');
+			int nRow = int.Parse (words [1]), nCol = int.Parse (words [2]);
+			List<Tile> cleared = Pick (host, strCleared);
+			cleared.Add (At (host, nRow, nCol));
+			cleared.Add (At (host, nRow, nCol + 1));
+			host.Execute (strSwap);
+			AssertGone (cleared);
+			Assert.False (host.Map.m_bUseFishPropTime || host.Map.m_bCheckUseProp5);
+		}
+
+		// Each pair at (6,3)-(6,4) of level 4, whose nearest ice is (8,4): a fish aims there.
+		[Theory]
+		[InlineData ("elem1_fish", "elem2_T", true)]
+		[InlineData ("elem1_fish", "elem2_fish", true)]
+		[InlineData ("elem_5", "elem1_fish", true)]
+		[InlineData ("elem1_T", "elem2_T", false)]
+		[InlineData ("elem1_4H", "elem2_4H", false)]
+		[InlineData ("elem_5", "elem2_T", false)]
+		public void OtherPairsFireAndLeave (string strSrc, string strDes, bool bFish)
+		{
+			GameHost host = GameHost.Start (4, 1);
+			Tile src = TestBoard.Place (host, 6, 3, strSrc);
+			Tile des = TestBoard.Place (host, 6, 4, strDes);
+			int nMoves = host.Level.m_nCurMoves;
+			host.Execute ("swap 6 3 right");
+			Assert.True (src == null && des == null);
+			Assert.Equal (nMoves - 1, host.Level.m_nCurMoves);
+			Assert.False (host.Map.m_bUseFishPropTime || host.Map.m_bCheckUseProp5);
+			if (bFish) {
+				Assert.Equal ("ice1", host.Map.m_dictTileLayers ["ice"].Tiles [8 * 9 + 4].m_strTag);
+			}
+		}
+
+		[Fact]
+		public void ColourBombWithALinePieceGoesWhenItsLinePiecesHaveFired ()
+		{
+			// No elem3 lies in row 6 or column 3, so no line piece the bomb makes can hit it.
+			GameHost host = GameHost.Start (4, 1);
+			Tile bomb = TestBoard.Place (host, 6, 3, "elem_5");
+			Tile line = TestBoard.Place (host, 6, 4, "elem3_4V");
+			List<Tile> colour = Pick (host, "elem3");
+			host.Execute ("swap 6 3 right");
+			AssertGone (colour);
+			Assert.True (bomb == null && line == null);
+		}
+
+		[Fact]
+		public void PropHitByABlastFiresWhereverItLies ()
+		{
+			// Two line pieces fire a cross through (8,3); row 8 hits a 4V, column 6 a 4H, row 4 a
+			// 4V in column 1, which the removal pass has passed by then.
+			GameHost host = GameHost.Start (4, 1);
+			TestBoard.Place (host, 8, 2, "elem1_4H");
+			TestBoard.Place (host, 8, 3, "elem2_4V");
+			TestBoard.Place (host, 8, 6, "elem1_4V");
+			TestBoard.Place (host, 4, 6, "elem1_4H");
+			TestBoard.Place (host, 4, 1, "elem5_4V");
+			List<Tile> column = Pick (host, "c1");
+			host.Execute ("swap 8 2 right");
+			AssertGone (column);
+		}
+	}
+}
