@@ -11,15 +11,20 @@ namespace SODA
 	public partial class SodaUtil
 	{
 		/// <summary>
-		/// Marks a tile of any layer for removal; a net over a matched piece takes the hit instead.
+		/// Marks a tile of any layer for removal. A matched piece in its cell hits the blockers next
+		/// to it; then a net or trans cover over it takes the hit instead, or the blockers under it
+		/// are hit too.
 		/// </summary>
 		public static void markTileNeedRemove (ref Tile tile)
 		{
 			if (tile == null || tile.m_bIsNeedRemove) {
 				return;
 			}
-			if (tile.m_bGridElemFlag && tile.isGridElem () && handleNetTile (getGridKey (tile.m_nRow, tile.m_nCol))) {
-				return;
+			if (tile.m_bGridElemFlag && tile.isGridElem ()) {
+				hitBlockersNextToMatch (tile);
+				if (handleNetTile (getGridKey (tile.m_nRow, tile.m_nCol)) || hitBlockersOfPiece (tile)) {
+					return;
+				}
 			}
 			tile.m_bIsNeedRemove = true;
 		}

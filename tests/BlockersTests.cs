@@ -1,0 +1,231 @@
+using System.Collections.Generic;
+using Host;
+using SODA;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+	/// <summary>
+	/// Blockers: hits from matches on and next to them, layers, covers, jam, growth, bubbles,
+	/// honeycombs, pretzels, balloons and rainbow cakes, on the shipped levels 5, 6 and 7.
+	/// </summary>
+	public class BlockersTests
+	{
+		// The UI's count of what is left of a target.
+		static int Left (GameHost host, string strKey)
+		{
+			foreach (TargetInfo info in host.UI.m_targetInfoList) {
+				if (info.key == strKey) {
+					return info.targetCount - info.collectCount;
+				}
+			}
+			return -1;
+		}
+
+		static string TagOn (GameHost host, string strLayer, int nRow, int nCol)
+		{
+			SodaUtil.InitTileMapInstance (host.Map);
+			Tile tile = SodaUtil.getLayerByName (strLayer).Tiles [(int)(host.Map.MapSize.x * nRow + nCol)];
+			return tile == null ? null : tile.m_strTag;
+		}
+
+		static int Count (GameHost host, string strLayer)
+		{
+			SodaUtil.InitTileMapInstance (host.Map);
+			List<Tile> tiles;
+			SodaUtil.getAllTilesByLayerName (strLayer, out tiles);
+			return tiles.Count;
+		}
+
+		// Turns every plain piece, and every piece that drops in later, into a stone that matches
+		// nothing, so that only the pieces a test places match.
+		static void Stones (GameHost host)
+		{
+			LevelDropParamLoader.getInstance ().m_listCurDropElems = new List<string> { "stone" };
+			LevelDropParamLoader.getInstance ().m_listCurDropWeights = new List<int> { 1 };
+			Tile[] tiles = host.Map.m_dictTileLayers ["elem"].Tiles;
+			for (int i = 0; i < tiles.Length; i++) {
+				if (tiles [i] != null && tiles [i].m_strSamekindSubTag != string.Empty) {
+					TestBoard.Place (host, tiles [i].m_nRow, tiles [i].m_nCol, "stone");
+				}
+			}
+		}
+
+		// Three pieces of a colour in a row from (row, col), matched by the board.
+		static void Row3 (GameHost host, int nRow, int nCol, string strColour = "elem1")
+		{
+			for (int i = 0; i < 3; i++) {
+				TestBoard.Place (host, nRow, nCol + i, strColour);
+			}
+			host.Settle ();
+		}
+
+		static void PutOn (GameHost host, string strLayer, int nRow, int nCol, string strTag)
+		{
+			SodaUtil.InitTileMapInstance (host.Map);
+			Tile tile = SodaUtil.getTileByTag (strTag);
+			tile.m_nRow = nRow;
+			tile.m_nCol = nCol;
+			SodaUtil.getLayerByName (strLayer).Tiles [(int)(host.Map.MapSize.x * nRow + nCol)] = tile;
+		}
+
+		[Fact]
+		public void TypedSwapBreaksNetTerrainAndItsCountGoesDownOnTheUI ()
+		{
+			GameHost host = GameHost.Start (5, 1);
+			Assert.Equal (1, Left (host, "netTerrain"));
+			Assert.Equal (4, Left (host, "net"));
+			Assert.NotNull (host.UI.getTargetGO ("netTerrain"));
+
+			host.Execute ("swap 2 7 right");
+
+			Assert.Equal (0, Left (host, "netTerrain"));
+			Assert.Equal (3, Left (host, "net"));
+			Assert.Null (TagOn (host, "netTerrain", 0, 8));
+			Assert.Equal ("elem1", TestBoard.TagAt (host, 0, 8));
+		}
+
+		[Fact]
+		public void LayeredBlockersLoseOneLayerAHitAndCountWhenTheLastGoes ()
+		{
+			GameHost host = GameHost.Start (6, 1);
+			Stones (host);
+			int nIce = Left (host, "ice");
+			int nCookie = Left (host, "cookie");
+
+			// On the piece: ice2 under (3,4). Next to the piece: cookie2 at (0,0) beside (1,0).
+			Row3 (host, 3, 3);
+			Row3 (host, 1, 0);
+			Assert.Equal ("ice1", TagOn (host, "ice", 3, 4));
+			Assert.Equal ("cookie1", TagOn (host, "cookie", 0, 0));
+			Assert.Equal (nIce - 2, Left (host, "ice"));
+			Assert.Equal (nCookie, Left (host, "cookie"));
+
+			Row3 (host, 3, 3);
+			Row3 (host, 1, 0);
+			Assert.Null (TagOn (host, "ice", 3, 4));
+			Assert.Null (TagOn (host, "cookie", 0, 0));
+			Assert.Equal (nIce - 3, Left (host, "ice"));
+			Assert.Equal (nCookie - 1, Left (host, "cookie"));
+		}
+
+		[Fact]
+		public void CoversAbsorbAHitAndLockTheirPiece ()
+		{
+			GameHost host = GameHost.Start (6, 1);
+			Stones (host);
+			Tile covered = TestBoard.Place (host, 0, 2, "elem3");
+			int nMoves = host.Level.m_nCurMoves;
+			host.Swap (0, 2, "up");
+			Assert.Equal (nMoves, host.Level.m_nCurMoves);
+			Assert.Equal ("elem3", TestBoard.TagAt (host, 0, 2));
+
+			// trans2 over (0,2): each match through it takes a layer and the piece stays.
+			TestBoard.Place (host, 0, 3, "elem3");
+			TestBoard.Place (host, 1, 1, "elem3");
+			host.Swap (1, 1, "down");
+			Assert.Equal ("trans1", TagOn (host, "trans", 0, 2));
+			Assert.Same (covered, host.Map.m_dictTileLayers ["elem"].Tiles [2]);
+
+			host = GameHost.Start (5, 1);
+			Stones (host);
+			covered = TestBoard.Place (host, 0, 7, "elem1");
+			TestBoard.Place (host, 0, 5, "elem1");
+			TestBoard.Place (host, 0, 6, "elem1");
+			host.Settle ();
+			Assert.Null (TagOn (host, "net", 0, 7));
+			Assert.Same (covered, host.Map.m_dictTileLayers ["elem"].Tiles [7]);
+			Assert.Equal (3, Left (host, "net"));
+		}
+
+		[Fact]
+		public void JamSpreadsFromATouchingMatchOnly ()
+		{
+			GameHost host = GameHost.Start (7, 1);
+			Stones (host);
+			int nJam = Left (host, "jam");
+
+			// Row 4 columns 2-4 have no jam: nothing grows.
+			Row3 (host, 4, 2);
+			Assert.Equal (nJam, Left (host, "jam"));
+			Assert.Null (TagOn (host, "jam", 4, 3));
+
+			// (3,1) has jam: it spreads into (3,2) and (3,3).
+			Row3 (host, 3, 1);
+			Assert.Equal ("jam", TagOn (host, "jam", 3, 2));
+			Assert.Equal ("jam", TagOn (host, "jam", 3, 3));
+			Assert.Equal (nJam - 2, Left (host, "jam"));
+		}
+
+		[Fact]
+		public void ChocolateAndNetTerrainGrowOnlyAfterAMoveThatDestroyedNoneOfTheirKind ()
+		{
+			GameHost host = GameHost.Start (5, 1);
+			PutOn (host, "netTerrain", 5, 4, "netTerrain");
+			host.Level.addCollectTargetNum ("netTerrain", 0, 1);
+
+			// Destroys the net terrain at (0,8): none grows. The chocolate is fenced in by nets.
+			host.Execute ("swap 2 7 right");
+			Assert.Equal (1, Count (host, "netTerrain"));
+			Assert.Equal (1, Left (host, "netTerrain"));
+			Assert.Equal ("coc2", TagOn (host, "coc", 0, 0));
+
+			// Breaks the net at (0,1) and a chocolate layer: the chocolate does not grow, net
+			// terrain does, and its goal grows with it.
+			host.Execute ("swap 1 3 down");
+			Assert.Equal ("coc1", TagOn (host, "coc", 0, 0));
+			Assert.Equal (1, Count (host, "coc"));
+			Assert.Equal (2, Count (host, "netTerrain"));
+			Assert.Equal (2, Left (host, "netTerrain"));
+
+			// Far from the chocolate: it eats the piece freed at (0,1).
+			int nCoc = Left (host, "coc");
+			host.Execute ("swap 4 0 up");
+			Assert.Equal ("coc1", TagOn (host, "coc", 0, 1));
+			Assert.Null (TestBoard.TagAt (host, 0, 1));
+			Assert.Equal (nCoc + 1, Left (host, "coc"));
+		}
+
+		[Fact]
+		public void BubblesPopWithTheirPieceAndHoneycombsLetBeesBringJam ()
+		{
+			GameHost host = GameHost.Start (7, 1);
+			Stones (host);
+			int nBubble = Left (host, "bubble");
+			Row3 (host, 2, 1);
+			Assert.Null (TagOn (host, "bubble", 2, 2));
+			Assert.Equal (nBubble - 1, Left (host, "bubble"));
+			// Pieces fell through (5,3); its bubble stays.
+			Assert.Equal ("bubble", TagOn (host, "bubble", 5, 3));
+
+			// honeycomb1 at (3,5): the bees put jam on one of the cells that could take it.
+			int nJam = Left (host, "jam");
+			Row3 (host, 3, 4);
+			Assert.Null (TagOn (host, "honeycomb", 3, 5));
+			Assert.Equal (nJam - 2, Left (host, "jam"));
+		}
+
+		[Fact]
+		public void OneHitBlockersGoAndARainbowCakeTakesOneHitPerColour ()
+		{
+			GameHost host = GameHost.Start (7, 1);
+			Stones (host);
+			// Balloon (6,1) and pretzel (0,0) next to matches.
+			int nBalloon = Left (host, "balloon");
+			Row3 (host, 5, 0);
+			Assert.Equal (nBalloon - 1, Left (host, "balloon"));
+			Row3 (host, 1, 0);
+			Assert.NotEqual ("pretzel", TestBoard.TagAt (host, 0, 0));
+
+			// The cake at (0,3), below the row-1 matches: the level has four colours.
+			foreach (string strColour in new[] { "elem1", "elem1", "elem2", "elem3" }) {
+				Row3 (host, 1, 2, strColour);
+				Assert.Equal ("rainbowcake", TestBoard.TagAt (host, 0, 3));
+			}
+			Row3 (host, 1, 2, "elem4");
+			Assert.NotEqual ("rainbowcake", TestBoard.TagAt (host, 0, 3));
+			Assert.Equal (0, Left (host, "rainbowcake"));
+		}
+	}
+}
