@@ -226,30 +226,6 @@ namespace SODA
 		}
 
 		/// <summary>
-		/// Called for each piece a match marks: the birds and gingermen in the four cells next to
-		/// it are caught.
-		/// </summary>
-		public static void catchNextToMatch (Tile tile)
-		{
-			TileLayer elemLayer = getLayerByName (TileLayerNames.ELEM);
-			int[,] steps = { { 1, 0 }, { -1, 0 }, { 0, 1 }, { 0, -1 } };
-			for (int i = 0; i < 4; i++) {
-				int nRow = tile.m_nRow + steps [i, 0];
-				int nCol = tile.m_nCol + steps [i, 1];
-				if (!isInMap (nRow, nCol)) {
-					continue;
-				}
-				Tile next = elemLayer.Tiles [getGridKey (nRow, nCol)];
-				if (next == null || next.m_dropPath.Count > 0) {
-					continue;
-				}
-				if (next.isGingerman () || (next.m_strTag.Contains ("elem") && next.m_strTag.Contains (MapBlockItemTag.BIRD))) {
-					markTileNeedRemove (ref next);
-				}
-			}
-		}
-
-		/// <summary>
 		/// Moves the pieces of the cells one cell on round the cycle (the last to the first), in
 		/// memory at once and on screen over MoveTimePerTurn. Does nothing and returns false when a
 		/// cell has no piece or its piece is moving or being removed.

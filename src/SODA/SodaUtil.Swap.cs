@@ -11,25 +11,22 @@ namespace SODA
 	public partial class SodaUtil
 	{
 		/// <summary>
-		/// Marks a tile of any layer for removal; a net over a matched piece takes the hit instead.
-		/// A piece marked by a match (remove type 31) also hits what lies under and next to it.
+		/// Marks a tile of any layer for removal. A matched piece in its cell hits the blockers next
+		/// to it; then a net or trans cover over it takes the hit instead, or the blockers under it
+		/// are hit too.
 		/// </summary>
 		public static void markTileNeedRemove (ref Tile tile)
 		{
 			if (tile == null || tile.m_bIsNeedRemove) {
 				return;
 			}
-			if (tile.m_bGridElemFlag && tile.isGridElem () && handleNetTile (getGridKey (tile.m_nRow, tile.m_nCol))) {
-				return;
+			if (tile.m_bGridElemFlag && tile.isGridElem ()) {
+				hitBlockersNextToMatch (tile);
+				if (handleNetTile (getGridKey (tile.m_nRow, tile.m_nCol)) || hitBlockersOfPiece (tile)) {
+					return;
+				}
 			}
 			tile.m_bIsNeedRemove = true;
-			if (tile.m_nRemoveType == 31) {
-				// A matched piece cracks the ice under it (the blockers job's rule; marking twice
-				// does nothing) and catches the birds and gingermen next to it.
-				Tile ice = getLayerTile (getLayerByName ("ice"), getGridKey (tile.m_nRow, tile.m_nCol));
-				markTileNeedRemove (ref ice);
-				catchNextToMatch (tile);
-			}
 		}
 
 		/// <summary>
