@@ -77,7 +77,8 @@ namespace Host
 				return map.m_bShowGameOverUI;
 			}
 			return map.m_enumGameStatus == enumGameStatus.STATUS_RUNNING && map.m_bGridStableFlag && map.m_fStableTime >= StableSeconds
-				&& !map.m_bUseFishPropTime && !map.m_bCheckUseProp5 && !map.m_bTwoProp5Time && !map.m_bBigBoardMovingFlag && UI.m_bTargetPreviewShown
+				&& !map.m_bUseFishPropTime && !map.m_bCheckUseProp5 && !map.m_bTwoProp5Time && UI.m_bTargetPreviewShown
+				&& !map.m_bBigBoardMovingFlag && !Level.m_goBigBoardMoveMask.activeSelf
 				&& !Level.m_bWaitingPlayNextSubLevel && !Level.m_bSwitchSubLevelFlag;
 		}
 

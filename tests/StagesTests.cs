@@ -26,6 +26,24 @@ namespace Tests
 		}
 
 		[Fact]
+		public void ClearingTheFirstWindowsChocolateScrollsTheBigBoardToTheSecond ()
+		{
+			GameHost host = GameHost.Start (3, 5);
+
+			Assert.True (host.Execute ("swap 2 3 up"));
+
+			Assert.Equal (1, host.Map.m_nCurSubBoardIndex);
+			Assert.Equal (9, host.Map.getSubBoardStartX ());
+			Assert.False (host.Map.m_bBigBoardMovingFlag);
+			Assert.False (host.Level.m_goBigBoardMoveMask.activeSelf);
+			// The second window's centre, cell (4,13), is now in the middle of the screen.
+			SodaUtil.InitTileMapInstance (host.Map);
+			Assert.Equal (0f, SodaUtil.GetGridIndexPosInWorldSpace (new UnityEngine.Vector2 (13, 4)).x, 3);
+			Assert.Equal (39, host.Level.m_nCurMoves);
+			Assert.Contains ("window 2 of 2: cols 9-17", host.Show ());
+		}
+
+		[Fact]
 		public void ASwapOutsideTheCurrentWindowDoesNothing ()
 		{
 			GameHost host = GameHost.Start (3, 5);
