@@ -23,13 +23,6 @@ namespace Tests
 			return -1;
 		}
 
-		static string TagOn (GameHost host, string strLayer, int nRow, int nCol)
-		{
-			SodaUtil.InitTileMapInstance (host.Map);
-			Tile tile = SodaUtil.getLayerByName (strLayer).Tiles [(int)(host.Map.MapSize.x * nRow + nCol)];
-			return tile == null ? null : tile.m_strTag;
-		}
-
 		static int Count (GameHost host, string strLayer)
 		{
 			SodaUtil.InitTileMapInstance (host.Map);
@@ -82,7 +75,7 @@ namespace Tests
 
 			Assert.Equal (0, Left (host, "netTerrain"));
 			Assert.Equal (3, Left (host, "net"));
-			Assert.Null (TagOn (host, "netTerrain", 0, 8));
+			Assert.Null (TestBoard.TagAt (host, 0, 8, "netTerrain"));
 			Assert.Equal ("elem1", TestBoard.TagAt (host, 0, 8));
 		}
 
@@ -97,15 +90,15 @@ namespace Tests
 			// On the piece: ice2 under (3,4). Next to the piece: cookie2 at (0,0) beside (1,0).
 			Row3 (host, 3, 3);
 			Row3 (host, 1, 0);
-			Assert.Equal ("ice1", TagOn (host, "ice", 3, 4));
-			Assert.Equal ("cookie1", TagOn (host, "cookie", 0, 0));
+			Assert.Equal ("ice1", TestBoard.TagAt (host, 3, 4, "ice"));
+			Assert.Equal ("cookie1", TestBoard.TagAt (host, 0, 0, "cookie"));
 			Assert.Equal (nIce - 2, Left (host, "ice"));
 			Assert.Equal (nCookie, Left (host, "cookie"));
 
 			Row3 (host, 3, 3);
 			Row3 (host, 1, 0);
-			Assert.Null (TagOn (host, "ice", 3, 4));
-			Assert.Null (TagOn (host, "cookie", 0, 0));
+			Assert.Null (TestBoard.TagAt (host, 3, 4, "ice"));
+			Assert.Null (TestBoard.TagAt (host, 0, 0, "cookie"));
 			Assert.Equal (nIce - 3, Left (host, "ice"));
 			Assert.Equal (nCookie - 1, Left (host, "cookie"));
 		}
@@ -125,7 +118,7 @@ namespace Tests
 			TestBoard.Place (host, 0, 3, "elem3");
 			TestBoard.Place (host, 1, 1, "elem3");
 			host.Swap (1, 1, "down");
-			Assert.Equal ("trans1", TagOn (host, "trans", 0, 2));
+			Assert.Equal ("trans1", TestBoard.TagAt (host, 0, 2, "trans"));
 			Assert.Same (covered, host.Map.m_dictTileLayers ["elem"].Tiles [2]);
 
 			host = GameHost.Start (5, 1);
@@ -134,7 +127,7 @@ namespace Tests
 			TestBoard.Place (host, 0, 5, "elem1");
 			TestBoard.Place (host, 0, 6, "elem1");
 			host.Settle ();
-			Assert.Null (TagOn (host, "net", 0, 7));
+			Assert.Null (TestBoard.TagAt (host, 0, 7, "net"));
 			Assert.Same (covered, host.Map.m_dictTileLayers ["elem"].Tiles [7]);
 			Assert.Equal (3, Left (host, "net"));
 		}
@@ -149,12 +142,12 @@ namespace Tests
 			// Row 4 columns 2-4 have no jam: nothing grows.
 			Row3 (host, 4, 2);
 			Assert.Equal (nJam, Left (host, "jam"));
-			Assert.Null (TagOn (host, "jam", 4, 3));
+			Assert.Null (TestBoard.TagAt (host, 4, 3, "jam"));
 
 			// (3,1) has jam: it spreads into (3,2) and (3,3).
 			Row3 (host, 3, 1);
-			Assert.Equal ("jam", TagOn (host, "jam", 3, 2));
-			Assert.Equal ("jam", TagOn (host, "jam", 3, 3));
+			Assert.Equal ("jam", TestBoard.TagAt (host, 3, 2, "jam"));
+			Assert.Equal ("jam", TestBoard.TagAt (host, 3, 3, "jam"));
 			Assert.Equal (nJam - 2, Left (host, "jam"));
 		}
 
@@ -176,7 +169,7 @@ namespace Tests
 			SwapIntoRow3 (host, 0, 8, true);
 			Assert.Equal (1, Count (host, "netTerrain"));
 			Assert.Equal (1, Left (host, "netTerrain"));
-			Assert.Equal ("coc2", TagOn (host, "coc", 0, 0));
+			Assert.Equal ("coc2", TestBoard.TagAt (host, 0, 0, "coc"));
 
 			// Destroys neither: the net terrain grows, and its goal with it.
 			SwapIntoRow3 (host, 6, 0, false);
@@ -185,13 +178,13 @@ namespace Tests
 
 			// Breaks the net at (0,1) and a chocolate layer: the chocolate does not grow.
 			SwapIntoRow3 (host, 0, 1, false);
-			Assert.Equal ("coc1", TagOn (host, "coc", 0, 0));
+			Assert.Equal ("coc1", TestBoard.TagAt (host, 0, 0, "coc"));
 			Assert.Equal (1, Count (host, "coc"));
 
 			// Far from the chocolate: it eats the piece freed at (0,1).
 			int nCoc = Left (host, "coc");
 			SwapIntoRow3 (host, 6, 0, false);
-			Assert.Equal ("coc1", TagOn (host, "coc", 0, 1));
+			Assert.Equal ("coc1", TestBoard.TagAt (host, 0, 1, "coc"));
 			Assert.Null (TestBoard.TagAt (host, 0, 1));
 			Assert.Equal (nCoc + 1, Left (host, "coc"));
 		}
@@ -215,15 +208,15 @@ namespace Tests
 			Stones (host);
 			int nBubble = Left (host, "bubble");
 			Row3 (host, 2, 1);
-			Assert.Null (TagOn (host, "bubble", 2, 2));
+			Assert.Null (TestBoard.TagAt (host, 2, 2, "bubble"));
 			Assert.Equal (nBubble - 1, Left (host, "bubble"));
 			// Pieces fell through (5,3); its bubble stays.
-			Assert.Equal ("bubble", TagOn (host, "bubble", 5, 3));
+			Assert.Equal ("bubble", TestBoard.TagAt (host, 5, 3, "bubble"));
 
 			// honeycomb1 at (3,5): the bees put jam on one of the cells that could take it.
 			int nJam = Left (host, "jam");
 			Row3 (host, 3, 4);
-			Assert.Null (TagOn (host, "honeycomb", 3, 5));
+			Assert.Null (TestBoard.TagAt (host, 3, 5, "honeycomb"));
 			Assert.Equal (nJam - 2, Left (host, "jam"));
 		}
 

@@ -16,12 +16,6 @@ namespace Tests
 			return host.Level.m_targetInfoList.Find (t => t.key == strKey);
 		}
 
-		static Tile ElemAt (GameHost host, int nRow, int nCol)
-		{
-			SodaUtil.InitTileMapInstance (host.Map);
-			return SodaUtil.getLayerByName (TileLayerNames.ELEM).Tiles [nRow * (int)host.Map.MapSize.x + nCol];
-		}
-
 		[Fact]
 		public void TypedSwapClearsTheIceOverABearAndSavesIt ()
 		{
@@ -109,32 +103,32 @@ namespace Tests
 			}
 			Tile[] wheelBefore = new Tile[4];
 			for (int i = 0; i < 4; i++) {
-				wheelBefore [i] = ElemAt (host, wheel [i, 0], wheel [i, 1]);
+				wheelBefore [i] = TestBoard.At (host, wheel [i, 0], wheel [i, 1]);
 			}
-			List<Tile> beltBefore = belt.ConvertAll (g => ElemAt (host, g [0], g [1]));
+			List<Tile> beltBefore = belt.ConvertAll (g => TestBoard.At (host, g [0], g [1]));
 
 			// The move's end-of-turn hooks, as TileMap.Update runs them.
 			SodaUtil.UpdateWheelElem ();
 			SodaConveyorUtil.updateConveyors (host.Map);
 			for (int i = 0; i < 4; i++) {
-				Tile moved = ElemAt (host, wheel [(i + 1) % 4, 0], wheel [(i + 1) % 4, 1]);
+				Tile moved = TestBoard.At (host, wheel [(i + 1) % 4, 0], wheel [(i + 1) % 4, 1]);
 				Assert.Same (wheelBefore [i], moved);
 				Assert.Equal (wheel [(i + 1) % 4, 0], moved.m_nRow);
 				Assert.Equal (wheel [(i + 1) % 4, 1], moved.m_nCol);
 			}
 			for (int i = 0; i < belt.Count; i++) {
 				int[] to = belt [(i + 1) % belt.Count];
-				Assert.Same (beltBefore [i], ElemAt (host, to [0], to [1]));
+				Assert.Same (beltBefore [i], TestBoard.At (host, to [0], to [1]));
 				Assert.Equal ("dir" + (to [1] + 1), beltBefore [i].m_dirTag);
 			}
 
 			// A wheel with an empty cell waits.
 			TileLayer elemLayer = SodaUtil.getLayerByName (TileLayerNames.ELEM);
 			host.Settle ();
-			Tile top = ElemAt (host, 4, 3);
+			Tile top = TestBoard.At (host, 4, 3);
 			elemLayer.Tiles [3 * 9 + 3] = null;
 			SodaUtil.UpdateWheelElem ();
-			Assert.Same (top, ElemAt (host, 4, 3));
+			Assert.Same (top, TestBoard.At (host, 4, 3));
 		}
 
 		[Fact]

@@ -12,11 +12,6 @@ namespace Tests
 	/// </summary>
 	public class ShuffleTests
 	{
-		static Tile TileAt (GameHost host, int nRow, int nCol)
-		{
-			return SodaUtil.getLayerByName (TileLayerNames.ELEM).Tiles [(int)(host.Map.MapSize.x * nRow + nCol)];
-		}
-
 		static List<Tile> AllTiles (GameHost host)
 		{
 			return SodaUtil.getLayerByName (TileLayerNames.ELEM).Tiles.Where (t => t != null).ToList ();
@@ -73,8 +68,8 @@ namespace Tests
 		{
 			Tile src, des;
 			Assert.True (SodaUtil.isMatch3Enable (out src, out des, bCheckProp));
-			Assert.Same (TileAt (host, nRow0, nCol0), src);
-			Assert.Same (TileAt (host, nRow1, nCol1), des);
+			Assert.Same (TestBoard.At (host, nRow0, nCol0), src);
+			Assert.Same (TestBoard.At (host, nRow1, nCol1), des);
 		}
 
 		static void AssertNone (bool bCheckProp)
@@ -94,7 +89,7 @@ namespace Tests
 			// A sideways swap of (0,0) and (0,1) makes a column of elem3.
 			TestBoard.Place (host, 1, 0, "elem3");
 			AssertFinds (host, true, 0, 0, 0, 1);
-			Assert.True (IsLegalPair (host, TileAt (host, 0, 0), TileAt (host, 0, 1)));
+			Assert.True (IsLegalPair (host, TestBoard.At (host, 0, 0), TestBoard.At (host, 0, 1)));
 
 			// Under a net, (0,1) cannot be dragged.
 			Tile net = SodaUtil.getTileByTag ("net");

@@ -13,11 +13,6 @@ namespace Tests
 	/// </summary>
 	public class SpecialsTests
 	{
-		static Tile At (GameHost host, int nRow, int nCol)
-		{
-			return host.Map.m_dictTileLayers ["elem"].Tiles [nRow * 9 + nCol];
-		}
-
 		// The pieces now on the board that the spec picks: "all", a colour ("elem5"), or rows and
 		// columns ("r0 c1").
 		static List<Tile> Pick (GameHost host, string strSpec)
@@ -26,7 +21,7 @@ namespace Tests
 			string[] words = strSpec.Split (' ');
 			for (int r = 0; r < 9; r++) {
 				for (int c = 0; c < 9; c++) {
-					Tile tile = At (host, r, c);
+					Tile tile = TestBoard.At (host, r, c);
 					if (tile != null && (strSpec == "all" || strSpec == tile.m_strSamekindSubTag
 						|| words.Contains ("r" + r) || words.Contains ("c" + c))) {
 						tiles.Add (tile);
@@ -68,7 +63,7 @@ namespace Tests
 		{
 			GameHost host = GameHost.Start (nLevel, 1);
 			host.Execute (strSwap);
-			Tile prop = At (host, nRow, nCol);
+			Tile prop = TestBoard.At (host, nRow, nCol);
 			Assert.Equal (strTag, prop.m_strTag);
 			Assert.Equal (propType, prop.m_enumPropType);
 			Assert.Equal (strColour, prop.m_strSamekindSubTag);
@@ -92,7 +87,7 @@ namespace Tests
 		{
 			GameHost host = GameHost.Start (4, 1);
 			host.Execute ("swap 5 2 left");
-			Tile fish = At (host, 4, 1);
+			Tile fish = TestBoard.At (host, 4, 1);
 			host.Execute ("swap 5 0 right");
 			Assert.True (fish == null);
 			Assert.Equal ("ice1", host.Map.m_dictTileLayers ["ice"].Tiles [8 * 9 + 0].m_strTag);
@@ -111,8 +106,8 @@ namespace Tests
 			string[] words = strSwap.Split (' ');
 			int nRow = int.Parse (words [1]), nCol = int.Parse (words [2]);
 			List<Tile> cleared = Pick (host, strCleared);
-			cleared.Add (At (host, nRow, nCol));
-			cleared.Add (At (host, nRow, nCol + 1));
+			cleared.Add (TestBoard.At (host, nRow, nCol));
+			cleared.Add (TestBoard.At (host, nRow, nCol + 1));
 			host.Execute (strSwap);
 			AssertGone (cleared);
 			Assert.False (host.Map.m_bUseFishPropTime || host.Map.m_bCheckUseProp5);

@@ -8,17 +8,11 @@ namespace Tests
 {
 	public class SwapTests
 	{
-		static Tile At (GameHost host, int nRow, int nCol)
-		{
-			SodaUtil.InitTileMapInstance (host.Map);
-			return SodaUtil.getLayerByName (TileLayerNames.ELEM).Tiles [(int)(host.Map.MapSize.x * nRow + nCol)];
-		}
-
 		static void AssertFullAndStable (GameHost host)
 		{
 			for (int nRow = 0; nRow < 9; nRow++) {
 				for (int nCol = 0; nCol < 9; nCol++) {
-					Tile tile = At (host, nRow, nCol);
+					Tile tile = TestBoard.At (host, nRow, nCol);
 					Assert.NotNull (tile);
 					Assert.True (tile.m_bStableFlag);
 					Assert.Empty (tile.m_dropPath);
@@ -32,7 +26,7 @@ namespace Tests
 		public void ASwapThatLinesUpThreeClearsThemAndRefills ()
 		{
 			GameHost host = GameHost.Start (1, 7);
-			Tile[] three = { At (host, 0, 0), At (host, 0, 1), At (host, 1, 2) };
+			Tile[] three = { TestBoard.At (host, 0, 0), TestBoard.At (host, 0, 1), TestBoard.At (host, 1, 2) };
 
 			Assert.True (host.Execute ("swap 0 2 up"));
 
@@ -51,7 +45,7 @@ namespace Tests
 		{
 			GameHost host = GameHost.Start (1, 7);
 			// The level places elem4 at (2,1), (2,2) and (1,3): they line up once row 0 is cleared.
-			Tile[] chain = { At (host, 2, 1), At (host, 2, 2), At (host, 1, 3) };
+			Tile[] chain = { TestBoard.At (host, 2, 1), TestBoard.At (host, 2, 2), TestBoard.At (host, 1, 3) };
 
 			host.Swap (0, 2, "up");
 
@@ -67,14 +61,14 @@ namespace Tests
 		{
 			GameHost host = GameHost.Start (1, 7);
 			// (8,0) and (8,1) hold different kinds whose swap lines up nothing with seed 7.
-			Tile left = At (host, 8, 0);
-			Tile right = At (host, 8, 1);
+			Tile left = TestBoard.At (host, 8, 0);
+			Tile right = TestBoard.At (host, 8, 1);
 			Assert.NotEqual (left.m_strTag, right.m_strTag);
 
 			host.Swap (8, 0, "right");
 
-			Assert.Same (left, At (host, 8, 0));
-			Assert.Same (right, At (host, 8, 1));
+			Assert.Same (left, TestBoard.At (host, 8, 0));
+			Assert.Same (right, TestBoard.At (host, 8, 1));
 			Assert.Equal (30, host.Level.m_nCurMoves);
 			Assert.Equal (0, host.Score);
 			AssertFullAndStable (host);
@@ -84,18 +78,18 @@ namespace Tests
 		public void DragsThatCannotSwapDoNothing ()
 		{
 			GameHost host = GameHost.Start (2, 1);
-			Tile netted = At (host, 4, 4);
-			Tile above = At (host, 5, 4);
+			Tile netted = TestBoard.At (host, 4, 4);
+			Tile above = TestBoard.At (host, 5, 4);
 
 			// A piece under a net cannot be dragged.
 			host.Swap (4, 4, "up");
-			Assert.Same (netted, At (host, 4, 4));
+			Assert.Same (netted, TestBoard.At (host, 4, 4));
 
 			// A drag shorter than 0.2 or longer than 2 world units is no swap.
 			foreach (float fDist in new[] { 0.1f, 2.5f }) {
 				Vector2 world = SodaUtil.GetGridIndexPosInWorldSpace (new Vector2 (4, 5)) + new Vector2 (0f, fDist);
 				host.Press (5, 4, Camera.main.WorldToScreenPoint (world));
-				Assert.Same (above, At (host, 5, 4));
+				Assert.Same (above, TestBoard.At (host, 5, 4));
 			}
 			Assert.Equal (30, host.Level.m_nCurMoves);
 		}
@@ -106,7 +100,7 @@ namespace Tests
 			GameHost host = GameHost.Start (1, 7);
 			List<Tile> column = new List<Tile> ();
 			for (int nRow = 0; nRow < 9; nRow++) {
-				column.Add (At (host, nRow, 7));
+				column.Add (TestBoard.At (host, nRow, 7));
 			}
 			Tile removed = column [3];
 
@@ -115,10 +109,10 @@ namespace Tests
 
 			Assert.True (column [3] == null);
 			for (int nRow = 3; nRow < 8; nRow++) {
-				Assert.Same (column [nRow + 1], At (host, nRow, 7));
+				Assert.Same (column [nRow + 1], TestBoard.At (host, nRow, 7));
 			}
-			Assert.DoesNotContain (At (host, 8, 7), column);
-			Assert.Same (column [2], At (host, 2, 7));
+			Assert.DoesNotContain (TestBoard.At (host, 8, 7), column);
+			Assert.Same (column [2], TestBoard.At (host, 2, 7));
 			AssertFullAndStable (host);
 		}
 	}

@@ -34,10 +34,18 @@ namespace Tests
 			return tile;
 		}
 
-		public static string TagAt (GameHost host, int nRow, int nCol)
+		/// <summary>
+		/// The tile of a layer (the pieces by default) in a cell of the current map.
+		/// </summary>
+		public static Tile At (GameHost host, int nRow, int nCol, string strLayer = TileLayerNames.ELEM)
 		{
 			SodaUtil.InitTileMapInstance (host.Map);
-			Tile tile = SodaUtil.getLayerByName (TileLayerNames.ELEM).Tiles [(int)(host.Map.MapSize.x * nRow + nCol)];
+			return SodaUtil.getLayerByName (strLayer).Tiles [(int)(host.Map.MapSize.x * nRow + nCol)];
+		}
+
+		public static string TagAt (GameHost host, int nRow, int nCol, string strLayer = TileLayerNames.ELEM)
+		{
+			Tile tile = At (host, nRow, nCol, strLayer);
 			return tile == null ? null : tile.m_strTag;
 		}
 	}
