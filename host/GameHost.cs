@@ -13,8 +13,9 @@ namespace Host
 	/// </summary>
 	public class GameHost
 	{
-		// Frames run after a command at most, in simulated seconds, before the board counts as stuck.
-		const float MaxSettleSeconds = 120f;
+		// Simulated seconds run after a command at most, before the board counts as stuck; a won
+		// level's auto run can take minutes.
+		const float MaxSettleSeconds = 600f;
 		const float StableSeconds = 1f;
 
 		public LevelDataMapUtil Level { get { return LevelDataMapUtil.instance; } }
