@@ -130,7 +130,6 @@ namespace SODA
 				return -1;
 			}
 			TileLayer elemLayer = getLayerByName (TileLayerNames.ELEM);
-			string[] blockLayers = { "net", "netTerrain", "trans", "coc", "cookie" };
 			int[] rowSteps = { 1, -1, 0, 0 };
 			int[] colSteps = { 0, 0, 1, -1 };
 			List<int> listMaxKeys = new List<int> ();
@@ -140,14 +139,8 @@ namespace SODA
 					int nKey = getGridKey (nRow, nCol);
 					Tile elemTile = elemLayer.Tiles [nKey];
 					if (elemTile == null || elemTile.m_bIsNeedRemove || elemTile.m_enumPropType != enumPROPTYPE.PropType_NULL
-						|| elemTile.m_strSamekindSubTag == string.Empty) {
-						continue;
-					}
-					bool bBlocked = false;
-					foreach (string strBlockLayer in blockLayers) {
-						bBlocked |= getLayerTile (getLayerByName (strBlockLayer), nKey) != null;
-					}
-					if (bBlocked) {
+						|| elemTile.m_strSamekindSubTag == string.Empty
+						|| hasTileInLayers (nKey, "net", "netTerrain", "trans", "coc", "cookie")) {
 						continue;
 					}
 					int nJoints = 0;

@@ -177,6 +177,19 @@ namespace SODA
 		}
 
 		/// <summary>
+		/// Whether any of the named layers holds a tile in the cell.
+		/// </summary>
+		public static bool hasTileInLayers (int nKey, params string[] layerNames)
+		{
+			foreach (string strLayer in layerNames) {
+				if (getLayerTile (getLayerByName (strLayer), nKey) != null) {
+					return true;
+				}
+			}
+			return false;
+		}
+
+		/// <summary>
 		/// A cell of the meta layer is not part of the board.
 		/// </summary>
 		public static bool isMetaGrid (int nRow, int nCol)
@@ -210,14 +223,7 @@ namespace SODA
 			if (!isInMap (nRow, nCol) || isMetaGrid (nRow, nCol)) {
 				return false;
 			}
-			int nKey = getGridKey (nRow, nCol);
-			string[] blockLayers = { "coc", "cookie", "net", "netTerrain", "trans" };
-			foreach (string strLayer in blockLayers) {
-				if (getLayerTile (getLayerByName (strLayer), nKey) != null) {
-					return false;
-				}
-			}
-			return true;
+			return !hasTileInLayers (getGridKey (nRow, nCol), "coc", "cookie", "net", "netTerrain", "trans");
 		}
 
 		/// <summary>

@@ -166,19 +166,12 @@ namespace SODA
 		{
 			m_tileMapInstance.m_bCheckUseProp5 = true;
 			TileLayer elemLayer = getLayerByName ("elem");
-			string[] covers = { "cookie", "coc", "trans" };
 			for (int r = m_tileMapInstance.getSubBoardStartY (); r < m_tileMapInstance.getSubBoardEndY (); r++) {
 				for (int c = m_tileMapInstance.getSubBoardStartX (); c < m_tileMapInstance.getSubBoardEndX (); c++) {
 					int nKey = getGridKey (r, c);
 					Tile tile = elemLayer.Tiles [nKey];
-					if (tile == null || tile.m_bIsNeedRemove || tile.m_strSamekindSubTag != strColour) {
-						continue;
-					}
-					bool bCovered = false;
-					foreach (string strLayer in covers) {
-						bCovered |= getLayerTile (getLayerByName (strLayer), nKey) != null;
-					}
-					if (bCovered) {
+					if (tile == null || tile.m_bIsNeedRemove || tile.m_strSamekindSubTag != strColour
+						|| hasTileInLayers (nKey, "cookie", "coc", "trans")) {
 						continue;
 					}
 					useProp5 (bomb, tile);

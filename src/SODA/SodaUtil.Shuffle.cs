@@ -55,11 +55,8 @@ namespace SODA
 			if (tile == null || tile.m_strTag == MapBlockItemTag.RAINBOWCAKE) {
 				return null;
 			}
-			string[] covers = { TileLayerNames.NET, TileLayerNames.NETTERRAIN, TileLayerNames.TRANS };
-			foreach (string strLayer in covers) {
-				if (getLayerTile (getLayerByName (strLayer), nKey) != null) {
-					return null;
-				}
+			if (hasTileInLayers (nKey, TileLayerNames.NET, TileLayerNames.NETTERRAIN, TileLayerNames.TRANS)) {
+				return null;
 			}
 			return tile;
 		}

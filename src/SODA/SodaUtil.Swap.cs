@@ -115,7 +115,7 @@ namespace SODA
 			}
 			string[] scored = { "net", "coc", "ice", "cookie", "trans", "bubble", "jam", "balloon", "rainbowcake", "pretzel", "nut", "bear" };
 			foreach (string strKind in scored) {
-				if (strTag.StartsWith (strKind) || strTag.Contains (strKind)) {
+				if (strTag.Contains (strKind)) {
 					return 100;
 				}
 			}

@@ -103,14 +103,7 @@ namespace SODA
 				return false;
 			}
 			int key = (int)(SodaUtil.m_tileMapInstance.MapSize.x * m_nRow + m_nCol);
-			string[] covers = { TileLayerNames.NET, TileLayerNames.NETTERRAIN, TileLayerNames.TRANS };
-			foreach (string strLayer in covers) {
-				TileLayer layer = SodaUtil.getLayerByName (strLayer);
-				if (layer != null && layer.Tiles [key] != null) {
-					return false;
-				}
-			}
-			return true;
+			return !SodaUtil.hasTileInLayers (key, TileLayerNames.NET, TileLayerNames.NETTERRAIN, TileLayerNames.TRANS);
 		}
 
 		/// <summary>
