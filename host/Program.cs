@@ -27,6 +27,9 @@ namespace Host
 				} catch (IndexOutOfRangeException) {
 					Console.WriteLine ("error: missing arguments");
 					continue;
+				} catch (FormatException) {
+					Console.WriteLine ("error: a number was expected");
+					continue;
 				}
 				Console.Write (host.Show ());
 			}
