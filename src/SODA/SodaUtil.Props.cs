@@ -372,8 +372,7 @@ namespace SODA
 			if (tile == null || tile.m_bFishTarget || tile.m_bIsNeedRemove || tile.m_bHasRemoved) {
 				return false;
 			}
-			if (tile.m_nCol < m_tileMapInstance.getSubBoardStartX () || tile.m_nCol >= m_tileMapInstance.getSubBoardEndX ()
-				|| tile.m_nRow < m_tileMapInstance.getSubBoardStartY () || tile.m_nRow >= m_tileMapInstance.getSubBoardEndY ()) {
+			if (!isInCurWindow (tile.m_nRow, tile.m_nCol)) {
 				return false;
 			}
 			return !tile.m_strTag.Contains (MapBlockItemTag.NUT) && tile.m_strTag != MapBlockItemTag.RAINBOWCAKE
