@@ -22,12 +22,7 @@ namespace Host
 		public TileMap Map { get { return LevelDataMapUtil.instance.m_curTileMap; } }
 		public GameSceneUIScript UI { get { return LevelDataMapUtil.instance.m_GameSceneUI; } }
 
-		/// <summary>
-		/// The map's running score, read the way the editor's inspector shows a private field.
-		/// </summary>
-		public int Score {
-			get { return (int)typeof(TileMap).GetField ("m_nTotalScore", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue (Map); }
-		}
+		public int Score { get { return (int)Map.getLevelScore (); } }
 
 		/// <summary>
 		/// Builds the game scene for the level and runs it until the board is ready for input.

@@ -37,29 +37,14 @@ namespace Tests
 			Assert.All (tiles, t => Assert.True (t == null, "still on the board: " + t));
 		}
 
-		static int Played (string strClip)
-		{
-			return AudioSource.playedClips.Count (s => s == strClip);
-		}
-
-		[Fact]
-		public void FourInALineMakesALinePieceThatClearsItsColumnWhenMatched ()
-		{
-			GameHost host = GameHost.Start (4, 1);
-			host.Execute ("swap 1 2 down");
-			Assert.Equal ("elem1_4V", TestBoard.TagAt (host, 0, 2));
-			Assert.Contains ("elem1_4V", host.Show ());
-			List<Tile> column = Pick (host, "c2");
-			host.Execute ("swap 1 3 down");
-			AssertGone (column);
-		}
-
+		// The 4V, once made, is matched by a second swap and clears its column.
 		[Theory]
-		[InlineData (4, "swap 0 8 left", 0, 7, "elem2_T", enumPROPTYPE.PropType_T, "elem2")]
-		[InlineData (4, "swap 5 2 left", 4, 1, "elem3_fish", enumPROPTYPE.PropType_FISH, "elem3")]
-		[InlineData (4, "swap 7 6 down", 6, 6, "elem_5", enumPROPTYPE.PropType_5, "")]
-		[InlineData (41, "swap 2 7 right", 0, 8, "elem4_4H", enumPROPTYPE.PropType_4H, "elem4")]
-		public void EachShapeMakesItsKind (int nLevel, string strSwap, int nRow, int nCol, string strTag, enumPROPTYPE propType, string strColour)
+		[InlineData (4, "swap 1 2 down", 0, 2, "elem1_4V", enumPROPTYPE.PropType_4V, "elem1", "swap 1 3 down")]
+		[InlineData (4, "swap 0 8 left", 0, 7, "elem2_T", enumPROPTYPE.PropType_T, "elem2", null)]
+		[InlineData (4, "swap 5 2 left", 4, 1, "elem3_fish", enumPROPTYPE.PropType_FISH, "elem3", null)]
+		[InlineData (4, "swap 7 6 down", 6, 6, "elem_5", enumPROPTYPE.PropType_5, "", null)]
+		[InlineData (41, "swap 2 7 right", 0, 8, "elem4_4H", enumPROPTYPE.PropType_4H, "elem4", null)]
+		public void EachShapeMakesItsKind (int nLevel, string strSwap, int nRow, int nCol, string strTag, enumPROPTYPE propType, string strColour, string strFire)
 		{
 			GameHost host = GameHost.Start (nLevel, 1);
 			host.Execute (strSwap);
@@ -67,6 +52,12 @@ namespace Tests
 			Assert.Equal (strTag, prop.m_strTag);
 			Assert.Equal (propType, prop.m_enumPropType);
 			Assert.Equal (strColour, prop.m_strSamekindSubTag);
+			Assert.Contains (strTag, host.Show ());
+			if (strFire != null) {
+				List<Tile> column = Pick (host, "c" + nCol);
+				host.Execute (strFire);
+				AssertGone (column);
+			}
 		}
 
 		[Fact]
@@ -74,10 +65,9 @@ namespace Tests
 		{
 			GameHost host = GameHost.Start (4, 1);
 			host.Execute ("swap 0 8 left");
-			List<Tile> square = Pick (host, "r0 r1").Where (t => t.m_nCol >= 6).ToList ();
-			int nBlasts = Played ("colorBomb");
+			// The first blast clears rows 0-1 around (0,7); row 2 falls in and the second clears it.
+			List<Tile> square = Pick (host, "r0 r1 r2").Where (t => t.m_nCol >= 6).ToList ();
 			host.Execute ("swap 1 6 down");
-			Assert.Equal (2, Played ("colorBomb") - nBlasts);
 			AssertGone (square);
 			Assert.DoesNotContain (Pick (host, "all"), t => t.m_enumPropType == enumPROPTYPE.PropType_2T);
 		}
@@ -113,7 +103,8 @@ namespace Tests
 			Assert.False (host.Map.m_bUseFishPropTime || host.Map.m_bCheckUseProp5);
 		}
 
-		// Each pair at (6,3)-(6,4) of level 4, whose nearest ice is (8,4): a fish aims there.
+		// Each pair at (6,3)-(6,4) of level 4, whose nearest ice is (8,4): a fish aims there. No
+		// elem3 lies in row 6 or column 3: only the line pieces a bomb makes of it clear it.
 		[Theory]
 		[InlineData ("elem1_fish", "elem2_T", true)]
 		[InlineData ("elem1_fish", "elem2_fish", true)]
@@ -121,32 +112,24 @@ namespace Tests
 		[InlineData ("elem1_T", "elem2_T", false)]
 		[InlineData ("elem1_4H", "elem2_4H", false)]
 		[InlineData ("elem_5", "elem2_T", false)]
+		[InlineData ("elem_5", "elem3_4V", false)]
 		public void OtherPairsFireAndLeave (string strSrc, string strDes, bool bFish)
 		{
 			GameHost host = GameHost.Start (4, 1);
 			Tile src = TestBoard.Place (host, 6, 3, strSrc);
 			Tile des = TestBoard.Place (host, 6, 4, strDes);
+			List<Tile> colour = Pick (host, "elem3");
 			int nMoves = host.Level.m_nCurMoves;
 			host.Execute ("swap 6 3 right");
 			Assert.True (src == null && des == null);
+			if (strDes == "elem3_4V") {
+				AssertGone (colour);
+			}
 			Assert.Equal (nMoves - 1, host.Level.m_nCurMoves);
 			Assert.False (host.Map.m_bUseFishPropTime || host.Map.m_bCheckUseProp5);
 			if (bFish) {
 				Assert.Equal ("ice1", host.Map.m_dictTileLayers ["ice"].Tiles [8 * 9 + 4].m_strTag);
 			}
-		}
-
-		[Fact]
-		public void ColourBombWithALinePieceGoesWhenItsLinePiecesHaveFired ()
-		{
-			// No elem3 lies in row 6 or column 3, so no line piece the bomb makes can hit it.
-			GameHost host = GameHost.Start (4, 1);
-			Tile bomb = TestBoard.Place (host, 6, 3, "elem_5");
-			Tile line = TestBoard.Place (host, 6, 4, "elem3_4V");
-			List<Tile> colour = Pick (host, "elem3");
-			host.Execute ("swap 6 3 right");
-			AssertGone (colour);
-			Assert.True (bomb == null && line == null);
 		}
 
 		[Fact]

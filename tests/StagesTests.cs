@@ -49,8 +49,8 @@ namespace Tests
 			GameHost host = GameHost.Start (3, 5);
 			string strBefore = host.Show ();
 
-			host.Swap (4, 12, "up");
-			host.Swap (4, 9, "left");
+			// Taken, it would line up elem1 in row 3, columns 10-12.
+			host.Swap (4, 12, "down");
 
 			Assert.Equal (0, host.Map.m_nCurSubBoardIndex);
 			Assert.Equal (40, host.Level.m_nCurMoves);

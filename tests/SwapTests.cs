@@ -1,4 +1,7 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using Host;
 using SODA;
 using UnityEngine;
@@ -27,10 +30,13 @@ namespace Tests
 		{
 			GameHost host = GameHost.Start (1, 7);
 			Tile[] three = { TestBoard.At (host, 0, 0), TestBoard.At (host, 0, 1), TestBoard.At (host, 1, 2) };
+			// The level places elem4 at (2,1), (2,2) and (1,3): they line up once row 0 is cleared,
+			// and go without a move.
+			Tile[] chain = { TestBoard.At (host, 2, 1), TestBoard.At (host, 2, 2), TestBoard.At (host, 1, 3) };
 
 			Assert.True (host.Execute ("swap 0 2 up"));
 
-			foreach (Tile tile in three) {
+			foreach (Tile tile in three.Concat (chain)) {
 				Assert.True (tile == null);
 			}
 			AssertFullAndStable (host);
@@ -38,22 +44,6 @@ namespace Tests
 			Assert.Equal (29, host.UI.moveCount);
 			Assert.True (host.Score > 0);
 			Assert.True (host.UI.m_fProgress > 0f);
-		}
-
-		[Fact]
-		public void ALineMadeByTheFallIsClearedWithoutAMove ()
-		{
-			GameHost host = GameHost.Start (1, 7);
-			// The level places elem4 at (2,1), (2,2) and (1,3): they line up once row 0 is cleared.
-			Tile[] chain = { TestBoard.At (host, 2, 1), TestBoard.At (host, 2, 2), TestBoard.At (host, 1, 3) };
-
-			host.Swap (0, 2, "up");
-
-			foreach (Tile tile in chain) {
-				Assert.True (tile == null);
-			}
-			Assert.Equal (29, host.Level.m_nCurMoves);
-			AssertFullAndStable (host);
 		}
 
 		[Fact]
@@ -79,19 +69,33 @@ namespace Tests
 		{
 			GameHost host = GameHost.Start (2, 1);
 			Tile netted = TestBoard.At (host, 4, 4);
-			Tile above = TestBoard.At (host, 5, 4);
 
 			// A piece under a net cannot be dragged.
 			host.Swap (4, 4, "up");
 			Assert.Same (netted, TestBoard.At (host, 4, 4));
 
-			// A drag shorter than 0.2 or longer than 2 world units is no swap.
+			// A drag shorter than 0.2 or longer than 2 world units is no swap, though (0,2) upward
+			// would match on level 1 seed 7.
+			host = GameHost.Start (1, 7);
 			foreach (float fDist in new[] { 0.1f, 2.5f }) {
-				Vector2 world = SodaUtil.GetGridIndexPosInWorldSpace (new Vector2 (4, 5)) + new Vector2 (0f, fDist);
-				host.Press (5, 4, Camera.main.WorldToScreenPoint (world));
-				Assert.Same (above, TestBoard.At (host, 5, 4));
+				Vector2 world = SodaUtil.GetGridIndexPosInWorldSpace (new Vector2 (2, 0)) + new Vector2 (0f, fDist);
+				host.Press (0, 2, Camera.main.WorldToScreenPoint (world));
+				Assert.Equal (30, host.Level.m_nCurMoves);
 			}
-			Assert.Equal (30, host.Level.m_nCurMoves);
+		}
+
+		[Fact]
+		public void AMiddleClickLogsTheCellsWorldPoint ()
+		{
+			GameHost host = GameHost.Start (1, 7);
+			TextWriter stderr = Console.Error;
+			StringWriter log = new StringWriter ();
+			Console.SetError (log);
+			host.Execute ("middle 4 4");
+			host.Execute ("middle 2 7");
+			Console.SetError (stderr);
+			Assert.Contains ("[log] 0   ,   0", log.ToString ());
+			Assert.Contains ("[log] 3   ,   -2", log.ToString ());
 		}
 
 		[Fact]

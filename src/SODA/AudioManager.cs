@@ -9,17 +9,17 @@ namespace SODA
 	/// </summary>
 	public class AudioManager : MonoBehaviour
 	{
-		private static AudioManager s_instance = null;
+		private static AudioManager m_instance = null;
 
 		public static AudioManager instance {
 			get {
-				if (s_instance == null) {
+				if (m_instance == null) {
 					GameObject go = new GameObject ();
 					go.name = "AudioManager";
-					s_instance = go.AddComponent<AudioManager> ();
-					s_instance.m_audioSource = go.AddComponent<AudioSource> ();
+					m_instance = go.AddComponent<AudioManager> ();
+					m_instance.m_audioSource = go.AddComponent<AudioSource> ();
 				}
-				return s_instance;
+				return m_instance;
 			}
 		}
 
@@ -30,7 +30,7 @@ namespace SODA
 		{
 			AudioClip clip;
 			if (!m_dictClips.TryGetValue (strClipName, out clip)) {
-				// A short silent clip stands for the sound file of that name.
+				// Each sound's clip, 0.1 s long, is made once and named after it.
 				clip = AudioClip.Create (strClipName, 4410, 1, 44100, false);
 				m_dictClips.Add (strClipName, clip);
 			}

@@ -4,7 +4,7 @@ namespace SODA
 {
 	/// <summary>
 	/// The aiming marker of a selected booster, made by SodaUtil.useGameItemSelEffect and kept by
-	/// TileMap: its own GameObject "booster_KEY" with a blank placeholder SpriteRenderer over the
+	/// TileMap: its own GameObject "booster_KEY" with a SpriteRenderer over the
 	/// aimed cell. It pops when the booster fires and is gone when the booster takes effect.
 	/// </summary>
 	public class BoosterEffectObj : MonoBehaviour

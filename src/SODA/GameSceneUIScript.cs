@@ -5,8 +5,7 @@ namespace SODA
 {
 	/// <summary>
 	/// The game scene UI, a component on the "Canvas" GameObject. It holds what the game gives it
-	/// (moves, targets, progress, open panel, selected booster and boosters left) so a host can show
-	/// or print it.
+	/// (moves, targets, progress, open panel, selected booster and boosters left).
 	/// The target list is the game's own list object, so its counts are always current.
 	/// </summary>
 	public class GameSceneUIScript : MonoBehaviour

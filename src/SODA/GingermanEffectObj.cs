@@ -12,8 +12,8 @@ namespace SODA
 	}
 
 	/// <summary>
-	/// The effect shown when a gingerman or mouse is collected: its own GameObject with a blank
-	/// placeholder SpriteRenderer at a world point, flown to the UI by the caller and removed by it.
+	/// The effect shown when a gingerman or mouse is collected: its own GameObject with a
+	/// SpriteRenderer at a world point, flown to the UI by the caller and removed by it.
 	/// </summary>
 	public class GingermanEffectObj : MonoBehaviour
 	{

@@ -4,7 +4,7 @@ namespace SODA
 {
 	/// <summary>
 	/// Marker component added to the level object on levels that need drop-direction tips.
-	/// Nothing reads it; it shows no tip in this build, so adding it once per stage map is harmless.
+	/// It holds nothing and nothing reads it.
 	/// </summary>
 	public class GridDirObj : MonoBehaviour
 	{

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using UnityEngine;
 
 namespace SODA
 {
@@ -111,7 +112,7 @@ namespace SODA
 		public float getCurLevelScorePercent (int nLevelID, int nScore)
 		{
 			LEVELDROPPARAM param = getDropParamByLevelID (nLevelID);
-			return Math.Clamp ((float)nScore / param.nStar3Score, 0f, 1f);
+			return Mathf.Clamp ((float)nScore / param.nStar3Score, 0f, 1f);
 		}
 
 		/// <summary>

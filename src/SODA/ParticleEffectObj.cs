@@ -37,7 +37,7 @@ namespace SODA
 	}
 
 	/// <summary>
-	/// A visual effect: its own GameObject with a blank placeholder SpriteRenderer at a world point.
+	/// A visual effect: its own GameObject with a SpriteRenderer at a world point.
 	/// It is never parented to a tile, so it outlives the tile it was made for. It ends when its caller
 	/// calls delayRemoveEffect, or by itself after m_fDefaultLifeTime; NUTOUT is a lasting marker on
 	/// the map.

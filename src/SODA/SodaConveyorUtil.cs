@@ -12,16 +12,16 @@ namespace SODA
 		public const string CONVEYOR = "conveyor";
 
 		// The belts of the current map, set up by initConveyors.
-		static List<List<Grid>> s_belts = new List<List<Grid>> ();
+		static List<List<Grid>> m_belts = new List<List<Grid>> ();
 
 		public static void initConveyors (TileMap map)
 		{
-			s_belts = SodaUtil.getLayerPaths (CONVEYOR);
+			m_belts = SodaUtil.getLayerPaths (CONVEYOR);
 		}
 
 		public static void updateConveyors (TileMap map)
 		{
-			foreach (List<Grid> belt in s_belts) {
+			foreach (List<Grid> belt in m_belts) {
 				SodaUtil.shiftTilesAlongGrids (belt);
 			}
 		}

@@ -14,8 +14,8 @@ namespace SODA
 		const float MoveTimePerTurn = 0.3f;
 		// Seconds between two idle animations of gingermen, and of nuts.
 		const float IdleAniInterval = 3f;
-		static float s_fLastBlinkTime = 0f;
-		static float s_fLastNutAniTime = 0f;
+		static float m_fLastBlinkTime = 0f;
+		static float m_fLastNutAniTime = 0f;
 
 		/// <summary>
 		/// A bear is found when none of its cells holds ice; a map with no ice layer frees them all.
@@ -98,7 +98,7 @@ namespace SODA
 		/// </summary>
 		public static void NutRandomAni ()
 		{
-			if (!isIdleAniDue (ref s_fLastNutAniTime)) {
+			if (!isIdleAniDue (ref m_fLastNutAniTime)) {
 				return;
 			}
 			List<Tile> nuts = getElemTiles (t => t.m_strTag.Contains (TargetElemTags.NUT));
@@ -190,7 +190,7 @@ namespace SODA
 		/// </summary>
 		public static void gingerManRandomBlink ()
 		{
-			if (!isIdleAniDue (ref s_fLastBlinkTime)) {
+			if (!isIdleAniDue (ref m_fLastBlinkTime)) {
 				return;
 			}
 			List<Tile> men = getElemTiles (t => t.isGingerman ());

@@ -86,20 +86,11 @@ namespace SODA
 		}
 
 		/// <summary>
-		/// Whether tile lies on a line of three or a square; chain is scratch.
+		/// Whether tile lies on a line of three or a square; chain is not used.
 		/// </summary>
 		public static bool checkSelfMatch (Tile tile, List<Tile> chain)
 		{
-			chain.Clear ();
-			if (getHorizontalChain (tile, chain) >= 3) {
-				return true;
-			}
-			chain.Clear ();
-			if (getVerticalChain (tile, chain) >= 3) {
-				return true;
-			}
-			List<Tile> square = new List<Tile> ();
-			return getSquareChain (ref tile, ref chain, ref square);
+			return m_tileMapInstance.isCanMatch3 (tile);
 		}
 
 		/// <summary>

@@ -92,7 +92,8 @@ namespace SODA
 	}
 
 	/// <summary>
-	/// A crossing recorded by the drop code when a piece moves from one fall path to another.
+	/// A crossing of a piece from one fall path to another. TileMap keeps a list of them, which
+	/// the board code clears; no crossing is recorded.
 	/// </summary>
 	public class Across
 	{

@@ -7,7 +7,6 @@ using UnityEngine;
 // Easing and loop kinds.
 public enum LeanTweenType
 {
-	notUsed,
 	linear,
 	easeOutQuad,
 	easeInQuad,

@@ -1,7 +1,4 @@
-// Plain stand-in for the Unity engine, not the real thing: sound makes no sound here;
-// AudioSource only records what was played.
-using System.Collections.Generic;
-
+// Plain stand-in for the Unity engine, not the real thing: sound makes no sound here.
 namespace UnityEngine
 {
 	// A named sound.
@@ -19,25 +16,11 @@ namespace UnityEngine
 		}
 	}
 
-	// Plays clips; records their names in playedClips (cleared by Engine.Reset).
+	// Plays clips, silently.
 	public class AudioSource : Behaviour
 	{
-		public static readonly List<string> playedClips = new List<string>();
-
-		public AudioClip clip { get; set; }
-
-		public void Play()
-		{
-			if ((object)clip != null) {
-				playedClips.Add(clip.name);
-			}
-		}
-
 		public void PlayOneShot(AudioClip clip)
 		{
-			if ((object)clip != null) {
-				playedClips.Add(clip.name);
-			}
 		}
 	}
 }

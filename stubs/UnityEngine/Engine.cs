@@ -44,7 +44,6 @@ namespace UnityEngine
 			s_frameCount = 0;
 			Input.ResetState();
 			Random.InitState(0);
-			AudioSource.playedClips.Clear();
 			LeanTween.ResetAll();
 		}
 

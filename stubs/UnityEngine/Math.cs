@@ -164,9 +164,7 @@ namespace UnityEngine
 	// Float helpers.
 	public static class Mathf
 	{
-		public const float PI = (float)Math.PI;
 		public const float Rad2Deg = 57.29578f;
-		public const float Deg2Rad = PI / 180f;
 
 		public static float Abs(float f)
 		{
@@ -183,39 +181,14 @@ namespace UnityEngine
 			return value < min ? min : (value > max ? max : value);
 		}
 
-		public static int Clamp(int value, int min, int max)
-		{
-			return value < min ? min : (value > max ? max : value);
-		}
-
 		public static float Clamp01(float value)
 		{
 			return Clamp(value, 0f, 1f);
 		}
 
-		public static float Min(float a, float b)
-		{
-			return a < b ? a : b;
-		}
-
-		public static int Min(int a, int b)
-		{
-			return a < b ? a : b;
-		}
-
 		public static float Max(float a, float b)
 		{
 			return a > b ? a : b;
-		}
-
-		public static int Max(int a, int b)
-		{
-			return a > b ? a : b;
-		}
-
-		public static float Sqrt(float f)
-		{
-			return (float)Math.Sqrt(f);
 		}
 
 		public static float Atan2(float y, float x)

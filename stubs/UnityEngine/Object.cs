@@ -5,7 +5,6 @@ namespace UnityEngine
 	// What the editor hides; only used as a marker here.
 	public enum HideFlags
 	{
-		None = 0,
 		HideInHierarchy = 1
 	}
 

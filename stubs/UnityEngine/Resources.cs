@@ -25,7 +25,6 @@ namespace UnityEngine
 				}
 				return s_rootPath;
 			}
-			set { s_rootPath = value; }
 		}
 
 		public static Object Load(string path)
@@ -106,11 +105,6 @@ namespace UnityEngine
 	// A data asset; also the base of the game's asset classes.
 	public class ScriptableObject : Object
 	{
-		public static T CreateInstance<T>() where T : ScriptableObject
-		{
-			return (T)CreateInstance(typeof(T));
-		}
-
 		public static ScriptableObject CreateInstance(Type type)
 		{
 			return (ScriptableObject)Activator.CreateInstance(type, true);
@@ -164,11 +158,6 @@ namespace UnityEngine
 	{
 		internal Material()
 		{
-		}
-
-		public Material(Shader shader)
-		{
-			this.shader = shader;
 		}
 
 		public Shader shader { get; set; }

@@ -72,15 +72,6 @@ namespace UnityEngine
 			}
 		}
 
-		public int childCount {
-			get { return m_children.Count; }
-		}
-
-		public Transform GetChild(int index)
-		{
-			return m_children[index];
-		}
-
 		// A direct child by name, inactive ones included; null if absent.
 		public Transform FindChild(string name)
 		{
