@@ -53,19 +53,11 @@ namespace SODA
 			if (strColour == string.Empty) {
 				return;
 			}
-			TileMap map = SodaUtil.m_tileMapInstance;
 			TileLayer elemLayer = SodaUtil.getLayerByName (TileLayerNames.ELEM);
-			int[] rowSteps = { 1, -1, 0, 0 };
-			int[] colSteps = { 0, 0, 1, -1 };
 			List<Tile> listCakes = new List<Tile> ();
 			foreach (Tile tile in chain) {
-				for (int i = 0; i < 4; i++) {
-					int nRow = tile.m_nRow + rowSteps [i];
-					int nCol = tile.m_nCol + colSteps [i];
-					if (nRow < 0 || nCol < 0 || nRow >= map.MapSize.y || nCol >= map.MapSize.x) {
-						continue;
-					}
-					Tile cake = elemLayer.Tiles [(int)(map.MapSize.x * nRow + nCol)];
+				foreach (int nKey in SodaUtil.getNeighbourKeys (tile.m_nRow, tile.m_nCol)) {
+					Tile cake = elemLayer.Tiles [nKey];
 					if (cake != null && cake.m_strTag == MapBlockItemTag.RAINBOWCAKE && !listCakes.Contains (cake)) {
 						listCakes.Add (cake);
 					}

@@ -41,15 +41,7 @@ namespace SODA
 				return;
 			}
 			TileLayer elemLayer = getLayerByName (TileLayerNames.ELEM);
-			int[] rowSteps = { 1, -1, 0, 0 };
-			int[] colSteps = { 0, 0, 1, -1 };
-			for (int i = 0; i < 4; i++) {
-				int nRow = tile.m_nRow + rowSteps [i];
-				int nCol = tile.m_nCol + colSteps [i];
-				if (!isInMap (nRow, nCol)) {
-					continue;
-				}
-				int nKey = getGridKey (nRow, nCol);
+			foreach (int nKey in getNeighbourKeys (tile.m_nRow, tile.m_nCol)) {
 				hitLayerTile (TileLayerNames.COC, nKey);
 				hitLayerTile (TileLayerNames.COOKIE, nKey);
 				Tile elemTile = elemLayer.Tiles [nKey];
@@ -130,8 +122,6 @@ namespace SODA
 				return -1;
 			}
 			TileLayer elemLayer = getLayerByName (TileLayerNames.ELEM);
-			int[] rowSteps = { 1, -1, 0, 0 };
-			int[] colSteps = { 0, 0, 1, -1 };
 			List<int> listMaxKeys = new List<int> ();
 			int nMaxJoints = 1;
 			for (int nCol = m_tileMapInstance.getSubBoardStartX (); nCol < m_tileMapInstance.getSubBoardEndX (); nCol++) {
@@ -143,18 +133,8 @@ namespace SODA
 						|| hasTileInLayers (nKey, "net", "netTerrain", "trans", "coc", "cookie")) {
 						continue;
 					}
-					int nJoints = 0;
-					for (int i = 0; i < 4; i++) {
-						int nNextRow = nRow + rowSteps [i];
-						int nNextCol = nCol + colSteps [i];
-						if (!isInMap (nNextRow, nNextCol)) {
-							continue;
-						}
-						Tile next = layer.Tiles [getGridKey (nNextRow, nNextCol)];
-						if (next != null && next.m_strTag.StartsWith (strTagStart)) {
-							nJoints++;
-						}
-					}
+					int nJoints = getNeighbourKeys (nRow, nCol).FindAll (
+						k => layer.Tiles [k] != null && layer.Tiles [k].m_strTag.StartsWith (strTagStart)).Count;
 					if (nJoints > nMaxJoints) {
 						nMaxJoints = nJoints;
 						listMaxKeys.Clear ();

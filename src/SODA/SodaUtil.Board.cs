@@ -177,6 +177,22 @@ namespace SODA
 		}
 
 		/// <summary>
+		/// The keys of the cells above, below, right and left of a cell, those on the map.
+		/// </summary>
+		public static List<int> getNeighbourKeys (int nRow, int nCol)
+		{
+			List<int> keys = new List<int> ();
+			int[] rowSteps = { 1, -1, 0, 0 };
+			int[] colSteps = { 0, 0, 1, -1 };
+			for (int i = 0; i < 4; i++) {
+				if (isInMap (nRow + rowSteps [i], nCol + colSteps [i])) {
+					keys.Add (getGridKey (nRow + rowSteps [i], nCol + colSteps [i]));
+				}
+			}
+			return keys;
+		}
+
+		/// <summary>
 		/// Whether any of the named layers holds a tile in the cell.
 		/// </summary>
 		public static bool hasTileInLayers (int nKey, params string[] layerNames)
