@@ -221,6 +221,20 @@ namespace Tests
 		}
 
 		[Fact]
+		public void TargetsAreFinishedOnlyWithTheBalloonsCakeAndBubblesCollected ()
+		{
+			GameHost host = GameHost.Start (7, 1);
+			TARGETPARAMS targets = host.Level.m_targetParams;
+			targets.nJam = targets.nMaxJam;
+			Assert.False (host.Level.isTargetFinished ());
+			targets.nBalloon = targets.nMaxBalloon;
+			targets.nRainbowCake = targets.nMaxRainbowCake;
+			Assert.False (host.Level.isTargetFinished ());
+			targets.nBubble = targets.nMaxBubble;
+			Assert.True (host.Level.isTargetFinished ());
+		}
+
+		[Fact]
 		public void OneHitBlockersGoAndARainbowCakeTakesOneHitPerColour ()
 		{
 			GameHost host = GameHost.Start (7, 1);

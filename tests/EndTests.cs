@@ -43,6 +43,8 @@ namespace Tests
 		[Fact]
 		public void WinFiresLeftoverPropsAndMovesThenSavesAndShowsStars ()
 		{
+			// Passed before with no star: this run earns more.
+			DBHandler.instance.SaveLevelScore (13, 1);
 			GameHost host = GameHost.Start (13, 42);
 			TestBoard.Place (host, 8, 8, "elem1_4V");
 			host.Execute ("swap 0 2 right");
@@ -57,6 +59,7 @@ namespace Tests
 			Assert.True (host.UI.m_nStars > 0);
 			Assert.Equal (host.Score, host.UI.m_nScore);
 			Assert.Equal (host.Score, DBHandler.instance.GetScore (13));
+			Assert.Equal (EnterSelectLevel.MoreStars, RamData.enterSelectLevel);
 			Assert.Contains ("panel levelComplete stars " + host.UI.m_nStars + " score " + host.Score, host.Show ());
 
 			int nScore = host.Score;

@@ -132,6 +132,27 @@ namespace Tests
 			}
 		}
 
+		// Every tile already some fish's target: a fish swapped with a line piece finds none and
+		// the board takes moves again.
+		[Theory]
+		[InlineData ("elem2_4V")]
+		[InlineData ("elem2_4H")]
+		public void AFishAndLinePairWithNoTargetLeavesTheBoardFree (string strLine)
+		{
+			GameHost host = GameHost.Start (4, 1);
+			TestBoard.Place (host, 6, 3, "elem1_fish");
+			TestBoard.Place (host, 6, 4, strLine);
+			foreach (TileLayer layer in host.Map.m_dictTileLayers.Values) {
+				foreach (Tile tile in layer.Tiles) {
+					if (tile != null) {
+						tile.m_bFishTarget = true;
+					}
+				}
+			}
+			host.Execute ("swap 6 3 right");
+			Assert.False (host.Map.m_bUseFishPropTime);
+		}
+
 		[Fact]
 		public void PropHitByABlastFiresWhereverItLies ()
 		{

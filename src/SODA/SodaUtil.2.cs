@@ -932,7 +932,7 @@ public partial class SodaUtil
 		if (distance < x0)					//左边
 			distance = x0;
 		if (distance < endY - y0)	//下边
-			distance = (int)m_tileMapInstance.MapSize.y - y0;
+			distance = endY - y0;
 		if (distance < y0)
 			distance = y0;
 		if (nRadius > distance)

@@ -603,11 +603,10 @@ namespace SODA
       // plain fish.
       enumTILETYPE fishType = fishSelectRandomTile(ref fishTile, ref targetTile, !fishTile.m_bJamBeeFlag);
       
-      // No target was found: the swapped tiles are not destroyed and m_bUseFishPropTime stays
-      // true, because this return comes before both.
+      // No target was found: the swapped tiles are not destroyed, and the fish time ends here.
       if (fishType == enumTILETYPE.TILETYPE_NONE) {
         CookieLog.Log("---- useFish4V --fishTarget==null?--error!----");
-        
+        m_tileMapInstance.m_bUseFishPropTime = false;
         return;
       }
       
@@ -769,7 +768,7 @@ namespace SODA
       
       if (fishType == enumTILETYPE.TILETYPE_NONE) {
         CookieLog.Log("---- useFish4H --fishTarget==null?--error!----");
-        
+        m_tileMapInstance.m_bUseFishPropTime = false;
         return;
       }
       

@@ -321,9 +321,7 @@ namespace SODA
                                 if (bFindFlagSquare)
                                 {
                                     resChain2.Clear();
-                                    // This reuses resChain from the failed get4Chain call above,
-                                    // not the square; only the final fallback uses squCheckList.
-                                    bool bFindMatch = isCanAutoMatch5(ref resChain, ref resChain2);
+                                    bool bFindMatch = isCanAutoMatch5(ref squCheckList, ref resChain2);
                                     if (bFindMatch)
                                     {
                                         int nModifytile = getModifyPropTilepos(ref resChain2);
@@ -334,7 +332,7 @@ namespace SODA
                                     }
                                     else
                                     {
-                                        bool bFindMatchT = isCanAutoMatchT(ref resChain, ref resChain2);
+                                        bool bFindMatchT = isCanAutoMatchT(ref squCheckList, ref resChain2);
                                         if (bFindMatchT)
                                         {
                                             int nModifytile = getModifyPropTilepos(ref resChain2);
@@ -346,7 +344,7 @@ namespace SODA
                                         else
                                         {
                                             bool bVflag = false;
-                                            bool bFindMatchF = isCanAutoMatch4(ref resChain, ref resChain2, out bVflag);
+                                            bool bFindMatchF = isCanAutoMatch4(ref squCheckList, ref resChain2, out bVflag);
                                             if (bFindMatchF)
                                             {
                                                 int nModifytile = getModifyPropTilepos(ref resChain2);

@@ -2745,7 +2745,7 @@ namespace SODA
 			{
                 coclayer = SodaUtil.getLayerByName(TileLayerNames.ICE);
 			}
-			else if( tile.gameObject.tag.Contains("net"))
+			else if( tile.gameObject.tag.Contains("net") && !tile.gameObject.tag.Contains("netTerrain"))
 			{
                 coclayer = SodaUtil.getLayerByName(TileLayerNames.NET);
 			}
@@ -3488,21 +3488,21 @@ namespace SODA
                     }
                     else
                     {
-                        // The max passed level is read before the score is saved. A level above it
-                        // counts as newly passed.
+                        // The max passed level and the best score are read before the score is
+                        // saved. A level above it counts as newly passed.
                         int nMaxPassedLevel = DBHandler.instance.GetMaxPassedLevel();
                         int nScore = m_nTotalScore;
                         int nStars = LevelDropParamLoader.getInstance().getStarByScore(LevelDataMapUtil.instance.m_nLevelID, nScore);
                         if (LevelDataMapUtil.instance.m_GameSceneUI != null)
                         {
-                            DBHandler.instance.SaveLevelScore(LevelDataMapUtil.instance.m_nLevelID, nScore);
                             int nBestScore = DBHandler.instance.GetScore(LevelDataMapUtil.instance.m_nLevelID);
+                            DBHandler.instance.SaveLevelScore(LevelDataMapUtil.instance.m_nLevelID, nScore);
                             int nBestStars = LevelDropParamLoader.getInstance().getStarByScore(LevelDataMapUtil.instance.m_nLevelID, nBestScore);
                             if (LevelDataMapUtil.instance.m_nLevelID > nMaxPassedLevel)
                             {
                                 RamData.enterSelectLevel = EnterSelectLevel.PassNewLevel;
                             }
-                            else if (nBestStars > nStars)
+                            else if (nStars > nBestStars)
                             {
                                 RamData.enterSelectLevel = EnterSelectLevel.MoreStars;
                             }
