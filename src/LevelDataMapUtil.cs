@@ -72,16 +72,16 @@ public class LevelDataMapUtil : MonoBehaviour
 		// Fallback order: the requested level, then the unshifted level (or level 1 when no shift
 		// was applied), then level 1 as a last try. Each failed try has already sent the
 		// start-level event, so one start can report several times.
-		bool flag = InitCreate (nLevelID);
-		if (!flag) {
+		bool bLoaded = InitCreate (nLevelID);
+		if (!bLoaded) {
 			if (Config.EMILYFLAG && !Config.RELEASE_VERSION) {
 				nLevelID -= 199;
 			} else {
 				nLevelID = 1;
 			}
-			flag = InitCreate (nLevelID);
+			bLoaded = InitCreate (nLevelID);
 		
-			if (!flag && nLevelID != 1) {
+			if (!bLoaded && nLevelID != 1) {
 				nLevelID = 1;
 				InitCreate (nLevelID);
 			}
@@ -202,7 +202,7 @@ public class LevelDataMapUtil : MonoBehaviour
 		TileMap tileMap = transTileMap.gameObject.GetComponent<TileMap> ();
 		SodaUtil.InitTileMapInstance (tileMap);
 	
-		tileMap.MapSize = new Vector2 ((float)data.nMapSizex, (float)data.nMapSizey);
+		tileMap.MapSize = new Vector2 (data.nMapSizex, data.nMapSizey);
 		tileMap.TileSize = new Vector2 (1f, 1f);
 		tileMap.TileLayers = new List<TileLayer> ();
 	
@@ -232,8 +232,8 @@ public class LevelDataMapUtil : MonoBehaviour
 				tile.m_nCol = nCol;
 				tile.m_dirTag = string.Empty;
 			
-				Vector2 pos = SodaUtil.GetGridIndexPosInWorldSpace (new Vector2 ((float)nCol, (float)nRow));
-				tile.gameObject.transform.position = (Vector3)pos;
+				Vector2 pos = SodaUtil.GetGridIndexPosInWorldSpace (new Vector2 (nCol, nRow));
+				tile.gameObject.transform.position = pos;
 			
 				tileLayer.Tiles [index] = tile;
 
@@ -297,7 +297,7 @@ public class LevelDataMapUtil : MonoBehaviour
 
 			SodaUtil.InitTileMapInstance (tileMap);
 			tileMap.m_nSubLevelIndex = k;
-			tileMap.MapSize = new Vector2 ((float)subData.nMapSizex, (float)subData.nMapSizey);
+			tileMap.MapSize = new Vector2 (subData.nMapSizex, subData.nMapSizey);
 			tileMap.TileSize = new Vector2 (1f, 1f);
 			tileMap.TileLayers = new List<TileLayer> ();
 			for (int i = 0; i < subData.listLayerData.Count; i++) {
@@ -325,8 +325,8 @@ public class LevelDataMapUtil : MonoBehaviour
 					tile.m_nCol = nCol;
 					tile.m_dirTag = string.Empty;
 				
-					Vector2 pos = SodaUtil.GetGridIndexPosInWorldSpace (new Vector2 ((float)nCol, (float)nRow));
-					tile.gameObject.transform.position = (Vector3)pos;
+					Vector2 pos = SodaUtil.GetGridIndexPosInWorldSpace (new Vector2 (nCol, nRow));
+					tile.gameObject.transform.position = pos;
 				
 					tileLayer.Tiles [index] = tile;
 
@@ -366,7 +366,7 @@ public class LevelDataMapUtil : MonoBehaviour
 		tileMap.m_nTotalMapHeight = subData.nMapSizey;
 		tileMap.m_nCurSubBoardIndex = 0;
 
-		tileMap.MapSize = new Vector2 ((float)subData.nMapSizex, (float)subData.nMapSizey);
+		tileMap.MapSize = new Vector2 (subData.nMapSizex, subData.nMapSizey);
 		tileMap.TileSize = new Vector2 (1f, 1f);
 		tileMap.TileLayers = new List<TileLayer> ();
 		for (int i = 0; i < subData.listLayerData.Count; i++) {
@@ -384,7 +384,7 @@ public class LevelDataMapUtil : MonoBehaviour
 				int nCol = tileParam.nCol;
 				string tagStr = tileParam.strTag;
 				// Uses the full board width as stride, so indexes match the boardNum scan below.
-				int index = (int)(nRow * tileMap.m_nTotalMapWidth + nCol);
+				int index = nRow * tileMap.m_nTotalMapWidth + nCol;
 				Tile tile = SodaUtil.getTileByTag (tagStr);
 				if (tile == null) {
 					CookieLog.Log ("-------InitCreate--error!!-------" + tagStr);
@@ -395,8 +395,8 @@ public class LevelDataMapUtil : MonoBehaviour
 				tile.m_nCol = nCol;
 				tile.m_dirTag = string.Empty;
 			
-				Vector2 pos = SodaUtil.GetGridIndexPosInWorldSpace (new Vector2 ((float)nCol, (float)nRow));
-				tile.gameObject.transform.position = (Vector3)pos;
+				Vector2 pos = SodaUtil.GetGridIndexPosInWorldSpace (new Vector2 (nCol, nRow));
+				tile.gameObject.transform.position = pos;
 			
 				tileLayer.Tiles [index] = tile;
 			
@@ -416,10 +416,10 @@ public class LevelDataMapUtil : MonoBehaviour
 			CookieLog.Log ("------error!------");
 			return;
 		}
-		int nBoardNum = 0;
+		int nBoardIndex = 0;
 		for (int nRow = 0; nRow < tileMap.m_nTotalMapHeight; nRow++) {
 			for (int nCol = 0; nCol < tileMap.m_nTotalMapWidth; nCol++) {
-				int index = (int)(tileMap.m_nTotalMapWidth * nRow + nCol);
+				int index = tileMap.m_nTotalMapWidth * nRow + nCol;
 
 				Tile tempTile = boardNumLayer.Tiles [index];
 				if (tempTile == null) {
@@ -428,12 +428,10 @@ public class LevelDataMapUtil : MonoBehaviour
 				// Takes the single character at position 5 of the tag as the board number, so tags
 				// need at least 6 characters and a digit there; numbers above 9 cannot be
 				// expressed.
-				string strBoardIndex = tempTile.m_strTag.Substring (5, 1);
-
-				nBoardNum = int.Parse (strBoardIndex);
+				nBoardIndex = int.Parse (tempTile.m_strTag.Substring (5, 1));
 
 				subBoardInfo info = new subBoardInfo ();
-				info.m_nSubBoardIndex = nBoardNum;
+				info.m_nSubBoardIndex = nBoardIndex;
 				info.m_nCentx = tempTile.m_nCol;
 				info.m_nCenty = tempTile.m_nRow;
 				// Each marker is the centre of a 9x9 window, so the window starts 4 cells up and
@@ -472,13 +470,13 @@ public class LevelDataMapUtil : MonoBehaviour
 		m_bSwitchSubLevelFlag = true;
 		string subLevelGoname = "Tile Map" + m_nCurMapIndex.ToString ();
 	
-		string lastSubleveliGoname = "Tile Map";
+		string lastSubLevelGoname = "Tile Map";
 		// Index 1 follows "Tile Map" with no suffix, so the previous name only gets a number from
 		// index 2 on.
 		if (m_nCurMapIndex > 1) {
-			lastSubleveliGoname += (m_nCurMapIndex - 1).ToString ();
+			lastSubLevelGoname += (m_nCurMapIndex - 1).ToString ();
 		}
-		Transform transTileMapLast = transform.FindChild (lastSubleveliGoname);
+		Transform transTileMapLast = transform.FindChild (lastSubLevelGoname);
 	
 	
 		Transform transTileMap = transform.FindChild (subLevelGoname);
@@ -488,7 +486,7 @@ public class LevelDataMapUtil : MonoBehaviour
 	
 	
 	
-		LTDescr ltLast = LeanTween.move (transTileMapLast.gameObject, new Vector2 (-15f, 0f), 2f);
+		LeanTween.move (transTileMapLast.gameObject, new Vector2 (-15f, 0f), 2f);
 		LTDescr ltNew = LeanTween.move (transTileMap.gameObject, new Vector2 (0, 0), 2f);
 	
 		// Set only on the incoming tween, so both maps stay drawn until the slide ends and
@@ -539,14 +537,13 @@ public class LevelDataMapUtil : MonoBehaviour
 				// getLayerByName reads the instance set on the previous line, which is why
 				// InitTileMapInstance comes first.
 				TileLayer layer_elemBear = SodaUtil.getLayerByName ("elemBear");
-				int nTargetMax = (int)(tileMap_i.MapSize.x * tileMap_i.MapSize.y - 1f);
-				for (int j = 0; j <= nTargetMax; j++) {
+				int nLastIndex = (int)(tileMap_i.MapSize.x * tileMap_i.MapSize.y - 1f);
+				for (int j = 0; j <= nLastIndex; j++) {
 					Tile tempTileBear = layer_elemBear.Tiles [j];
 					if (tempTileBear == null) {
 						continue;
 					}
 					DestroyObject (tempTileBear.gameObject);
-					tempTileBear = null;
 				}
 				transTileMap_i.gameObject.SetActive (false);
 				tileMap_i.gameObject.SetActive (false);
@@ -558,19 +555,18 @@ public class LevelDataMapUtil : MonoBehaviour
 	private void initRunBigBoard ()
 	{
 		string subLevelGoname = "Tile Map";
-		Transform transTileMap_i = transform.FindChild (subLevelGoname);
-		if (transTileMap_i == null) {
+		Transform transTileMap = transform.FindChild (subLevelGoname);
+		if (transTileMap == null) {
 			CookieLog.Log ("--- error! --- setRunTileMap() -- transform.FindChild(Tile Map)==null");
 			return;
 		}
 
-		transTileMap_i.gameObject.SetActive (true);
+		transTileMap.gameObject.SetActive (true);
 
-		TileMap tileMap_i = transTileMap_i.gameObject.GetComponent<TileMap> ();
-		m_curTileMap = tileMap_i;
+		m_curTileMap = transTileMap.gameObject.GetComponent<TileMap> ();
 		m_curTileMap.m_bBigBoardMovingFlag = true;
-		// The mask stays up while the board scrolls and is hidden by the coroutine started at the
-		// end of the preview.
+		// The mask stays up while the board scrolls and is hidden 0.1 seconds after the scroll
+		// ends.
 		instance.m_goBigBoardMoveMask.SetActive (true);
 		previewBigBoardMap ();
 	}
@@ -595,15 +591,15 @@ public class LevelDataMapUtil : MonoBehaviour
 		Vector3[] ptNodes = new Vector3[nNodes];
 		int nIndex = 0;
 		for (int k = nBoardNum - 1; k > 0; k--) {
-			subBoardInfo tempInfo1 = m_curTileMap.m_listSubBoardInfos [k];
-			float x1 = tempInfo1.m_nCentx;
-			float y1 = tempInfo1.m_nCenty;
+			subBoardInfo fromInfo = m_curTileMap.m_listSubBoardInfos [k];
+			float x1 = fromInfo.m_nCentx;
+			float y1 = fromInfo.m_nCenty;
 			x1 = 9f - x1 - 0.5f;
 			y1 = 9f - y1 - 0.5f;
 			
-			subBoardInfo tempInfo2 = m_curTileMap.m_listSubBoardInfos [k - 1];
-			float x2 = tempInfo2.m_nCentx;
-			float y2 = tempInfo2.m_nCenty;
+			subBoardInfo toInfo = m_curTileMap.m_listSubBoardInfos [k - 1];
+			float x2 = toInfo.m_nCentx;
+			float y2 = toInfo.m_nCenty;
 			x2 = 9f - x2 - 0.5f;
 			y2 = 9f - y2 - 0.5f;
 		
@@ -699,8 +695,8 @@ public class LevelDataMapUtil : MonoBehaviour
 					dirTile.m_nRow = nRow;
 					dirTile.m_nCol = nCol;
 					dirTile.m_dirTag = strDirName;
-					Vector2 posDir = SodaUtil.GetGridIndexPosInWorldSpace (new Vector2 ((float)nCol, (float)nRow));
-					dirTile.gameObject.transform.position = (Vector3)posDir;
+					Vector2 posDir = SodaUtil.GetGridIndexPosInWorldSpace (new Vector2 (nCol, nRow));
+					dirTile.gameObject.transform.position = posDir;
 					dirLayer.Tiles [index] = dirTile;
 				}
 				dirTile.m_dirTag = dirTile.gameObject.tag;
@@ -721,7 +717,6 @@ public class LevelDataMapUtil : MonoBehaviour
 				}
 			}
 		}
-		int nDirKeyCount = tileMap.m_dictTilesDir.Count;
 		foreach (string keyDir in tileMap.m_dictTilesDir.Keys) {
 			List<Tile> listDir = tileMap.m_dictTilesDir [keyDir];
 			// Sorted by fall index, then by column descending when equal.
@@ -838,12 +833,12 @@ public class LevelDataMapUtil : MonoBehaviour
 					}
 				}
 			
-				bool isTransp = SodaUtil.isNeedFillGrid (nRow, nCol);
-				if (!isTransp) {
+				bool bNeedFill = SodaUtil.isNeedFillGrid (nRow, nCol);
+				if (!bNeedFill) {
 					continue;
 				}
 			
-				bool isExsits3Same = false;
+				bool bMakesMatch3 = false;
 				do {
 					// Expects a dir tile in every filled cell, which initTileMapElem makes sure of
 					// before this call.
@@ -857,17 +852,17 @@ public class LevelDataMapUtil : MonoBehaviour
 					ranTile.m_nCol = nCol;
 					ranTile.m_dirTag = strDir;
 			
-					Vector2 posTile = SodaUtil.GetGridIndexPosInWorldSpace (new Vector2 ((float)nCol, (float)nRow));
-					ranTile.gameObject.transform.position = (Vector3)posTile;
+					Vector2 posTile = SodaUtil.GetGridIndexPosInWorldSpace (new Vector2 (nCol, nRow));
+					ranTile.gameObject.transform.position = posTile;
 					elemLayer.Tiles [nTileIndex] = ranTile;
 					// The piece is placed first because the match check reads it from the layer;
 					// it is cleared again on rejection.
-					isExsits3Same = tileMap.isCanMatch3 (ranTile);
-					if (isExsits3Same) {
+					bMakesMatch3 = tileMap.isCanMatch3 (ranTile);
+					if (bMakesMatch3) {
 						DestroyObject (ranTile.gameObject);
 						elemLayer.Tiles [nTileIndex] = null;
 					}
-				} while(isExsits3Same);
+				} while(bMakesMatch3);
 			}
 		}
 	}
@@ -1027,70 +1022,70 @@ public class LevelDataMapUtil : MonoBehaviour
 			if (targetInfo.bBalloon) {
 				// Balloons and rainbow cakes are counted on the elem layer, which must be filled
 				// before this runs.
-				TileLayer layerCookie = SodaUtil.getLayerByName ("elem");
-				int nCookieCount = tileMap.getTargetNums (layerCookie, "balloon");
-				m_targetParams.nMaxBalloon += nCookieCount;
+				TileLayer layerElem = SodaUtil.getLayerByName ("elem");
+				int nBalloonCount = tileMap.getTargetNums (layerElem, "balloon");
+				m_targetParams.nMaxBalloon += nBalloonCount;
 				
 				TargetInfo target = new TargetInfo ();
 				bool found = isTargetInfoInList ("balloon", ref target);
 				if (found) {
-					target.targetCount += nCookieCount;
+					target.targetCount += nBalloonCount;
 				} else {
 					target.key = "balloon";
 					target.targetImagePath = "ui/icon/balloon_target";
-					target.targetCount = nCookieCount;
+					target.targetCount = nBalloonCount;
 					target.collectCount = 0;
 					m_targetInfoList.Add (target);
 				}
 			}
 			if (targetInfo.bRainbowCake) {
-				TileLayer layerCookie = SodaUtil.getLayerByName ("elem");
-				int nCookieCount = tileMap.getTargetNums (layerCookie, "rainbowcake");
-				m_targetParams.nMaxRainbowCake += nCookieCount;
+				TileLayer layerElem = SodaUtil.getLayerByName ("elem");
+				int nRainbowCakeCount = tileMap.getTargetNums (layerElem, "rainbowcake");
+				m_targetParams.nMaxRainbowCake += nRainbowCakeCount;
 				
 				TargetInfo target = new TargetInfo ();
 				bool found = isTargetInfoInList ("rainbowcake", ref target);
 				if (found) {
-					target.targetCount += nCookieCount;
+					target.targetCount += nRainbowCakeCount;
 				} else {
 					target.key = "rainbowcake";
 					target.targetImagePath = "ui/icon/rainbowcake_target";
-					target.targetCount = nCookieCount;
+					target.targetCount = nRainbowCakeCount;
 					target.collectCount = 0;
 					m_targetInfoList.Add (target);
 				}
 			}
 
 			if (targetInfo.bBubble) {
-				TileLayer layerCookie = SodaUtil.getLayerByName ("bubble");
-				int nCookieCount = tileMap.getTargetNums (layerCookie, "bubble");
-				m_targetParams.nMaxBubble += nCookieCount;
+				TileLayer layerBubble = SodaUtil.getLayerByName ("bubble");
+				int nBubbleCount = tileMap.getTargetNums (layerBubble, "bubble");
+				m_targetParams.nMaxBubble += nBubbleCount;
 				
 				TargetInfo target = new TargetInfo ();
 				bool found = isTargetInfoInList ("bubble", ref target);
 				if (found) {
-					target.targetCount += nCookieCount;
+					target.targetCount += nBubbleCount;
 				} else {
 					target.key = "bubble";
 					target.targetImagePath = "ui/icon/bubble_target";
-					target.targetCount = nCookieCount;
+					target.targetCount = nBubbleCount;
 					target.collectCount = 0;
 					m_targetInfoList.Add (target);
 				}
 			}
 			if (targetInfo.bJam) {
-				TileLayer layerCookie = SodaUtil.getLayerByName ("jam");
-				int nCookieCount = tileMap.getTargetNums (layerCookie, "jam");
-				m_targetParams.nMaxJam += nCookieCount;
+				TileLayer layerJam = SodaUtil.getLayerByName ("jam");
+				int nJamCount = tileMap.getTargetNums (layerJam, "jam");
+				m_targetParams.nMaxJam += nJamCount;
 				
 				TargetInfo target = new TargetInfo ();
 				bool found = isTargetInfoInList ("jam", ref target);
 				if (found) {
-					target.targetCount += nCookieCount;
+					target.targetCount += nJamCount;
 				} else {
 					target.key = "jam";
 					target.targetImagePath = "ui/icon/jam_target";
-					target.targetCount = nCookieCount;
+					target.targetCount = nJamCount;
 					target.collectCount = 0;
 					m_targetInfoList.Add (target);
 				}
@@ -1167,21 +1162,21 @@ public class LevelDataMapUtil : MonoBehaviour
 		if (m_nTotalSubLevelNum < 2) {
 			return false;
 		}
-		TileLayer elemBearLayer = SodaUtil.getLayerByName ("bear");
+		TileLayer bearLayer = SodaUtil.getLayerByName ("bear");
 		TileLayer cocLayer = SodaUtil.getLayerByName ("coc");
 		TileLayer netLayer = SodaUtil.getLayerByName ("net");
 		TileLayer netTerrainLayer = SodaUtil.getLayerByName ("netTerrain");
-		TileLayer elemBearElemLayer = SodaUtil.getLayerByName ("elemBear");
+		TileLayer elemBearLayer = SodaUtil.getLayerByName ("elemBear");
 		TileLayer cookieLayer = SodaUtil.getLayerByName ("cookie");
 		TileLayer iceLayer = SodaUtil.getLayerByName ("ice");
 	
-		int nGridCount = (int)(m_curTileMap.MapSize.x * m_curTileMap.MapSize.y - 1);
-		for (int i = 0; i <= nGridCount; i++) {
-			Tile tempTileBear = elemBearLayer.Tiles [i];
+		int nLastIndex = (int)(m_curTileMap.MapSize.x * m_curTileMap.MapSize.y - 1);
+		for (int i = 0; i <= nLastIndex; i++) {
+			Tile tempTileBear = bearLayer.Tiles [i];
 			Tile tempTileCoc = cocLayer.Tiles [i];
 			Tile tempTileNet = netLayer.Tiles [i];
 			Tile tempTileNetTerrain = netTerrainLayer.Tiles [i];
-			Tile tempTileElemBear = elemBearElemLayer.Tiles [i];
+			Tile tempTileElemBear = elemBearLayer.Tiles [i];
 			Tile tempTileCookie = cookieLayer.Tiles [i];
 			Tile tempTileIce = iceLayer.Tiles [i];
 		
@@ -1347,11 +1342,11 @@ public class LevelDataMapUtil : MonoBehaviour
 		List<string> targetKeys = LevelTargetInfoLoader.getInstance ().getTargetKeysByLevelID (instance.m_nLevelID);
 		int keyCount = targetKeys.Count;
 		for (int i = 0; i < keyCount; i++) {
-			string strTargetTagi = targetKeys [i];
+			string strLevelTargetKey = targetKeys [i];
 			int listCount = m_targetInfoList.Count;
 			for (int j = 0; j < listCount; j++) {
 				string strTargetKey = m_targetInfoList [j].key;
-				if (strTargetKey != strTargetTagi) {
+				if (strTargetKey != strLevelTargetKey) {
 					continue;
 				}
 				if (m_targetInfoList [j].collectCount < m_targetInfoList [j].targetCount) {
@@ -1386,8 +1381,7 @@ public class LevelDataMapUtil : MonoBehaviour
 	/// </summary>
 	public bool isTargetType (string strTag)
 	{
-		bool flag = LevelTargetInfoLoader.getInstance ().isLevelTargetType (instance.m_nLevelID, strTag);
-		if (!flag) {
+		if (!LevelTargetInfoLoader.getInstance ().isLevelTargetType (instance.m_nLevelID, strTag)) {
 			return false;
 		}
 		string targetKey = LevelTargetInfoLoader.getInstance ().getTargetKeyByTag (strTag);
