@@ -293,7 +293,7 @@ namespace SODA
         }
 
         /// <summary>
-        /// Jam, honeycomb and bubble state is set up after bears, wheels, conveyors and rainbow
+        /// Honeycomb and bubble state is set up after bears, wheels, conveyors and rainbow
         /// cakes. Guide levels block input through m_bGuidTime.
         /// </summary>
         public void initTileMap()
@@ -407,9 +407,6 @@ namespace SODA
                 m_nCurLevelNut2--;
             }
         }
-        /// <summary>
-        /// In this loop r is the column and c is the row, so the key is the usual row-major one.
-        /// </summary>
         public void hideMetaAndDirLayer()
         {
             TileLayer metaLayer = SodaUtil.getLayerByName(TileLayerNames.META);
@@ -419,11 +416,11 @@ namespace SODA
             TileLayer gingerPosLayer = SodaUtil.getLayerByName(TileLayerNames.GINGERPOS);
             TileLayer boardNumLayer = SodaUtil.getLayerByName(TileLayerNames.BOARDNUM);
 
-            for (int r = 0; r < MapSize.x; r++)
+            for (int nCol = 0; nCol < MapSize.x; nCol++)
             {
-                for (int c = 0; c < MapSize.y; c++)
+                for (int nRow = 0; nRow < MapSize.y; nRow++)
                 {
-                    int key = (int)(MapSize.x * c + r);
+                    int key = (int)(MapSize.x * nRow + nCol);
                     Tile metaTile = metaLayer.Tiles[key];
                     if (metaTile != null)
                     {
@@ -435,7 +432,7 @@ namespace SODA
                         {
                             // Meta tiles on sideways-drop cells are turned 90 degrees, so the
                             // arrow matches the drop direction.
-                            enumDropDir dropDir = SodaUtil.getGridDropDir(c, r);
+                            enumDropDir dropDir = SodaUtil.getGridDropDir(nRow, nCol);
                             switch (dropDir)
                             {
                                 case enumDropDir.DropDir_LR:
@@ -492,7 +489,7 @@ namespace SODA
                             string strTag = nutInfoTile.tag;
                             if (strTag == "nutOut")
                             {
-                                UnityEngine.Vector2 posEffect = SodaUtil.GetGridIndexPosInWorldSpace(new UnityEngine.Vector2(r, c));
+                                UnityEngine.Vector2 posEffect = SodaUtil.GetGridIndexPosInWorldSpace(new UnityEngine.Vector2(nCol, nRow));
                                 enumParticleEffectType effectType = enumParticleEffectType.EnumPSEffectType_NUTOUT;
                                 ParticleEffectObj effectObj = ParticleEffectObj.CreateAndShow(posEffect, effectType);
                             }
@@ -538,10 +535,10 @@ namespace SODA
         /// </summary>
         private string getCellName(int column, int row)
         {
-            int nLeftUp = 0;
-            int nLeftDown = 0;
-            int nRightUp = 0;
             int nRightDown = 0;
+            int nLeftDown = 0;
+            int nLeftUp = 0;
+            int nRightUp = 0;
             int nStartX = getSubBoardStartX();
             int nStartY = getSubBoardStartY();
             int nEndX = getSubBoardEndX();
@@ -552,73 +549,73 @@ namespace SODA
             }
             if (column < nEndX && row > nStartY)
             {
-                nLeftUp = isMetaGrid(column, row - 1, true) ? 0 : 1;
+                nRightDown = isMetaGrid(column, row - 1, true) ? 0 : 1;
             }
             if (column > nStartX && row < nEndY)
             {
-                nRightUp = isMetaGrid(column - 1, row, true) ? 0 : 1;
+                nLeftUp = isMetaGrid(column - 1, row, true) ? 0 : 1;
             }
             if (column < nEndX && row < nEndY)
             {
-                nRightDown = isMetaGrid(column, row, true) ? 0 : 1;
+                nRightUp = isMetaGrid(column, row, true) ? 0 : 1;
             }
-            if (nRightUp == 0 && nRightDown == 0 && nLeftDown == 0 && nLeftUp == 1)
+            if (nLeftUp == 0 && nRightUp == 0 && nLeftDown == 0 && nRightDown == 1)
             {
                 return "back1_1";
             }
-            else if (nRightUp == 0 && nRightDown == 0 && nLeftDown == 1 && nLeftUp == 0)
+            else if (nLeftUp == 0 && nRightUp == 0 && nLeftDown == 1 && nRightDown == 0)
             {
                 return "back1_2";
             }
-            else if (nRightUp == 1 && nRightDown == 0 && nLeftDown == 0 && nLeftUp == 0)
+            else if (nLeftUp == 1 && nRightUp == 0 && nLeftDown == 0 && nRightDown == 0)
             {
                 return "back1_3";
             }
-            else if (nRightUp == 0 && nRightDown == 1 && nLeftDown == 0 && nLeftUp == 0)
+            else if (nLeftUp == 0 && nRightUp == 1 && nLeftDown == 0 && nRightDown == 0)
             {
                 return "back1_4";
             }
-            else if (nRightUp == 1 && nRightDown == 1 && nLeftDown == 0 && nLeftUp == 0)
+            else if (nLeftUp == 1 && nRightUp == 1 && nLeftDown == 0 && nRightDown == 0)
             {
                 return "back2_1";
             }
-            else if (nRightUp == 0 && nRightDown == 0 && nLeftDown == 1 && nLeftUp == 1)
+            else if (nLeftUp == 0 && nRightUp == 0 && nLeftDown == 1 && nRightDown == 1)
             {
                 return "back2_3";
             }
-            else if (nRightUp == 0 && nRightDown == 1 && nLeftDown == 0 && nLeftUp == 1)
+            else if (nLeftUp == 0 && nRightUp == 1 && nLeftDown == 0 && nRightDown == 1)
             {
                 return "back2_2";
             }
-            else if (nRightUp == 1 && nRightDown == 0 && nLeftDown == 1 && nLeftUp == 0)
+            else if (nLeftUp == 1 && nRightUp == 0 && nLeftDown == 1 && nRightDown == 0)
             {
                 return "back2_4";
             }
-            else if (nRightUp == 1 && nRightDown == 0 && nLeftDown == 0 && nLeftUp == 1)
+            else if (nLeftUp == 1 && nRightUp == 0 && nLeftDown == 0 && nRightDown == 1)
             {
                 return "back2x_2";
             }
-            else if (nRightUp == 0 && nRightDown == 1 && nLeftDown == 1 && nLeftUp == 0)
+            else if (nLeftUp == 0 && nRightUp == 1 && nLeftDown == 1 && nRightDown == 0)
             {
                 return "back2x_1";
             }
-            else if (nRightUp == 0 && nRightDown == 1 && nLeftDown == 1 && nLeftUp == 1)
+            else if (nLeftUp == 0 && nRightUp == 1 && nLeftDown == 1 && nRightDown == 1)
             {
                 return "back3_1";
             }
-            else if (nRightUp == 1 && nRightDown == 0 && nLeftDown == 1 && nLeftUp == 1)
+            else if (nLeftUp == 1 && nRightUp == 0 && nLeftDown == 1 && nRightDown == 1)
             {
                 return "back3_2";
             }
-            else if (nRightUp == 1 && nRightDown == 1 && nLeftDown == 1 && nLeftUp == 0)
+            else if (nLeftUp == 1 && nRightUp == 1 && nLeftDown == 1 && nRightDown == 0)
             {
                 return "back3_3";
             }
-            else if (nRightUp == 1 && nRightDown == 1 && nLeftDown == 0 && nLeftUp == 1)
+            else if (nLeftUp == 1 && nRightUp == 1 && nLeftDown == 0 && nRightDown == 1)
             {
                 return "back3_4";
             }
-            else if (nRightUp == 1 && nRightDown == 1 && nLeftDown == 1 && nLeftUp == 1)
+            else if (nLeftUp == 1 && nRightUp == 1 && nLeftDown == 1 && nRightDown == 1)
             {
                
             }
@@ -717,8 +714,8 @@ namespace SODA
         public List<GameObject> m_listCellBlockItems = new List<GameObject>();
 
         /// <summary>
-        /// Cell-map objects are destroyed only for the second and later windows. The first window's
-        /// map is never recorded in these lists.
+        /// Destroys the recorded cell-map objects of the windows shown so far. Nothing happens while
+        /// the first window is current.
         /// </summary>
         public void HideCellMapInfo()
         {
@@ -953,7 +950,7 @@ namespace SODA
 
                     m_nCurGameItemSelRow = m_nSrcRow;
                     m_nCurGameItemSelCol = m_nSrcCol;
-                    UnityEngine.Vector3 posEffect = (UnityEngine.Vector3)SodaUtil.GetGridIndexPosInWorldSpace(new UnityEngine.Vector3(m_nSrcCol, m_nSrcRow, -5f));
+                    UnityEngine.Vector3 posEffect = SodaUtil.GetGridIndexPosInWorldSpace(new UnityEngine.Vector2(m_nSrcCol, m_nSrcRow));
                     m_GameItemSelEffect = SodaUtil.useGameItemSelEffect(posEffect, strGameItemKey);
                     m_bShowGameItemSelEffect = true;
                     return;
@@ -1061,8 +1058,8 @@ namespace SODA
             {
                 // While aiming a booster, the marker follows the finger over cells that have
                 // elements. Moving onto an empty cell or off the board cancels the booster.
-                bool bFlag = isGridNoElem(key);
-                if (bFlag == false && strGameItemKey != string.Empty && m_bShowGameItemSelEffect == true)
+                bool bNoElem = isGridNoElem(key);
+                if (bNoElem == false && strGameItemKey != string.Empty && m_bShowGameItemSelEffect == true)
                 {
                     if (m_nCurGameItemSelRow != nrow || m_nCurGameItemSelCol != ncol)
                     {
@@ -1070,7 +1067,7 @@ namespace SODA
                         UnityEngine.Vector2 posBefore = SodaUtil.GetGridIndexPosInWorldSpace(
                             new UnityEngine.Vector2((float)m_nCurGameItemSelCol, (float)m_nCurGameItemSelRow));
                         UnityEngine.Vector2 posDest = SodaUtil.GetGridIndexPosInWorldSpace(
-                            new UnityEngine.Vector2((float)ncol, (float)nrow));
+                            new UnityEngine.Vector2(ncol, nrow));
 
                         m_nCurGameItemSelRow = nrow;
                         m_nCurGameItemSelCol = ncol;
@@ -1081,7 +1078,7 @@ namespace SODA
                     }
                     return;
                 }
-                else if (bFlag == true && strGameItemKey != string.Empty && m_bShowGameItemSelEffect == true)
+                else if (bNoElem == true && strGameItemKey != string.Empty && m_bShowGameItemSelEffect == true)
                 {
                     m_bShowGameItemSelEffect = false;
                     m_GameItemSelEffect.removeEffect();
@@ -1110,31 +1107,31 @@ namespace SODA
                 return;
             }
 
-            int nsrcRow = m_nSrcRow;
-            int nsrcCol = m_nSrcCol;
-            UnityEngine.Vector3 rDis = mousePosDes - m_posStart;
+            int nDesRow = m_nSrcRow;
+            int nDesCol = m_nSrcCol;
+            UnityEngine.Vector3 dragDelta = mousePosDes - m_posStart;
             // The dominant axis chooses the neighbour. For example, a drag of (0.5, 0.3) goes one
             // column to the right.
-            if (Mathf.Abs(rDis.x) > Mathf.Abs(rDis.y))
+            if (Mathf.Abs(dragDelta.x) > Mathf.Abs(dragDelta.y))
             {
-                if (rDis.x > 0)
+                if (dragDelta.x > 0)
                 {
-                    nsrcCol++;
+                    nDesCol++;
                 }
                 else
                 {
-                    nsrcCol--;
+                    nDesCol--;
                 }
             }
             else
             {
-                if (rDis.y > 0)
+                if (dragDelta.y > 0)
                 {
-                    nsrcRow++;
+                    nDesRow++;
                 }
                 else
                 {
-                    nsrcRow--;
+                    nDesRow--;
                 }
             }
 
@@ -1153,9 +1150,9 @@ namespace SODA
                 nEndY = nStartY + 9;
             }
             //在边界内
-            if ((nsrcRow >= nStartY) && (nsrcRow < nEndY) && nsrcCol >= nStartX && nsrcCol < nEndX)
+            if ((nDesRow >= nStartY) && (nDesRow < nEndY) && nDesCol >= nStartX && nDesCol < nEndX)
             {
-                int nkey = (int)(MapSize.x * nsrcRow + nsrcCol);
+                int nkey = (int)(MapSize.x * nDesRow + nDesCol);
                 TileLayer layer = SodaUtil.getLayerByName(TileLayerNames.ELEM);
                 if (layer == null)
                 {
@@ -1224,8 +1221,8 @@ namespace SODA
             int ndesCol = m_desTile.m_nCol;
             // The sum of row and column distance must be exactly 1. Only orthogonal neighbours can
             // swap.
-            int nCheckError = Mathf.Abs(nsrcRow - ndesRow) + Mathf.Abs(nsrcCol - ndesCol);
-            if (nCheckError != 1)
+            int nGridDistance = Mathf.Abs(nsrcRow - ndesRow) + Mathf.Abs(nsrcCol - ndesCol);
+            if (nGridDistance != 1)
             {
                 return;
             }
@@ -1240,8 +1237,8 @@ namespace SODA
 
             // One move is used only when the swap produced a match or a prop combo. A swap that
             // fails costs nothing.
-            bool bFlag = swapOperate(ref m_srcTile, ref m_desTile);
-            if(bFlag)
+            bool bSwapMatched = swapOperate(ref m_srcTile, ref m_desTile);
+            if(bSwapMatched)
             {
                 AudioManager.instance.PlaySwapSound();
 				m_bEnableCheckPosError = true;
@@ -1454,7 +1451,7 @@ namespace SODA
                     }
                 }
 
-                UnityEngine.Vector2 posEffect = SodaUtil.GetGridIndexPosInWorldSpace(new UnityEngine.Vector2((float)col, (float)row));
+                UnityEngine.Vector2 posEffect = SodaUtil.GetGridIndexPosInWorldSpace(new UnityEngine.Vector2(col, row));
                 SodaUtil.useEffect(posEffect, enumParticleEffectType.EnumPSEffectType_EFFECT4HV);
 
                 //top
@@ -1600,12 +1597,12 @@ namespace SODA
 
             // If the prop slot is empty, every chain member is removed in place, so the chain
             // still clears.
-            Tile tileTaget = chain[nPropIndex];
-            if (tileTaget == null)
+            Tile tileTarget = chain[nPropIndex];
+            if (tileTarget == null)
             {
                 CookieLog.Log("tileTarget = chain[0] ===== null");
-                int nnnn = chain.Count;
-                for (int i = 0; i < nnnn; i++)
+                int nCount = chain.Count;
+                for (int i = 0; i < nCount; i++)
                 {
                     Tile chainItem = chain[i];
                     if (chainItem == null)
@@ -1620,18 +1617,18 @@ namespace SODA
                 }
                 return;
             }
-            tileTaget.m_bMovePropElemComplete = true;
+            tileTarget.m_bMovePropElemComplete = true;
 
-            UnityEngine.Vector3 taregetPos = tileTaget.transform.position;
+            UnityEngine.Vector3 targetPos = tileTarget.transform.position;
 
 			// For a player swap, the fly target is the grid cell of the prop tile rather than its
 			// transform. The tile may still be moving from the swap tween.
 			if(!bAutoMatch)
 			{
-	            int trow = tileTaget.m_nRow;
-				int tcol = tileTaget.m_nCol;
-				UnityEngine.Vector2 point001 = SodaUtil.GetGridIndexPosInWorldSpace(new UnityEngine.Vector2(tcol, trow));
-				taregetPos = new UnityEngine.Vector3(point001.x, point001.y, 0f);
+	            int trow = tileTarget.m_nRow;
+				int tcol = tileTarget.m_nCol;
+				UnityEngine.Vector2 posCell = SodaUtil.GetGridIndexPosInWorldSpace(new UnityEngine.Vector2(tcol, trow));
+				targetPos = new UnityEngine.Vector3(posCell.x, posCell.y, 0f);
 			}
 
             float ftime = 0.25f;
@@ -1669,7 +1666,7 @@ namespace SODA
                 }
                 else
                 {
-                    LTDescr ltDescr = LeanTween.move(chainItem.gameObject, taregetPos, ftime);
+                    LTDescr ltDescr = LeanTween.move(chainItem.gameObject, targetPos, ftime);
                     ltDescr.setOnComplete(setMovePropElemComplete).setOnCompleteParam(chainItem.gameObject);
                 }
 
@@ -1717,8 +1714,8 @@ namespace SODA
         {
 			SodaJamUtil.checkJamFish(ref chain);
             m_fStableTime = 0f;
-            int nnn = chain.Count;
-            for (int i = 0; i < nnn; i++)
+            int nChainNum = chain.Count;
+            for (int i = 0; i < nChainNum; i++)
             {
                 chain[i].m_bStableFlag = false;
                 chain[i].m_bMovePropElemComplete = false;
@@ -1792,26 +1789,24 @@ namespace SODA
         public void setPropScaleComplete1(object obj)
         {
             GameObject go = obj as GameObject;
-            Tile tileOther = go.GetComponent(typeof(Tile)) as Tile;
+            Tile tile = go.GetComponent(typeof(Tile)) as Tile;
 
-            if (tileOther != null)
+            if (tile != null)
             {
-                float ftime = 0.03f;
-                LTDescr ltDescr = LeanTween.scale(tileOther.gameObject, new UnityEngine.Vector3(1.3f, 1.2f, 1f), ftime);
-                ltDescr.setOnComplete(setPropScaleComplete2).setOnCompleteParam(tileOther.gameObject);
+                LTDescr ltDescr = LeanTween.scale(tile.gameObject, new UnityEngine.Vector3(1.3f, 1.2f, 1f), 0.03f);
+                ltDescr.setOnComplete(setPropScaleComplete2).setOnCompleteParam(tile.gameObject);
             }
             
         }
         public void setPropScaleComplete2(object obj)
         {
             GameObject go = obj as GameObject;
-            Tile tileOther = go.GetComponent(typeof(Tile)) as Tile;
+            Tile tile = go.GetComponent(typeof(Tile)) as Tile;
 
-            if (tileOther != null)
+            if (tile != null)
             {
-                float ftime = 0.15f;
-                LTDescr ltDescr = LeanTween.scale(tileOther.gameObject, new UnityEngine.Vector3(1f, 1f, 1f), ftime);
-                tileOther.m_bStableFlag = true;
+                LeanTween.scale(tile.gameObject, new UnityEngine.Vector3(1f, 1f, 1f), 0.15f);
+                tile.m_bStableFlag = true;
             }
 
         }
@@ -1857,24 +1852,23 @@ namespace SODA
                 return false;
             }
 
-			List<Tile> list0 = new List<Tile>();
-			int nRet = SodaUtil.getHorizontalChain(tile, list0);
-            if (nRet >= 3)
+			List<Tile> chain = new List<Tile>();
+			int nChainLen = SodaUtil.getHorizontalChain(tile, chain);
+            if (nChainLen >= 3)
             {
                 return true;
             }
 
-            list0.Clear();
-			nRet = SodaUtil.getVerticalChain(tile, list0);
-            if (nRet >= 3)
+            chain.Clear();
+			nChainLen = SodaUtil.getVerticalChain(tile, chain);
+            if (nChainLen >= 3)
             {
                 return true;
             }
             
-            list0.Clear();
-            List<Tile> list3 = new List<Tile>();
-            bool bfindFlag = SodaUtil.getSquareChain(ref tile, ref list0, ref list3);
-            if (bfindFlag)
+            chain.Clear();
+            List<Tile> square = new List<Tile>();
+            if (SodaUtil.getSquareChain(ref tile, ref chain, ref square))
             {
                 return true;
             }
@@ -1891,14 +1885,14 @@ namespace SODA
             string strTileDesTag = desTile.gameObject.tag;
             // A tag with "elem" and "_" but without "_bottle" marks a prop (wrapper) tile. Two
             // props swapped together always combine and always use the move.
-            bool bSrcTileFlag = strTileSrcTag.Contains("elem") && strTileSrcTag.Contains("_")
+            bool bSrcIsProp = strTileSrcTag.Contains("elem") && strTileSrcTag.Contains("_")
                     && !strTileSrcTag.Contains("_bottle");
-            bool bDesTileFlag = strTileDesTag.Contains("elem") && strTileDesTag.Contains("_")
+            bool bDesIsProp = strTileDesTag.Contains("elem") && strTileDesTag.Contains("_")
                 && !strTileDesTag.Contains("_bottle");
 
 
             //两个propWrapper 相互交换规则
-            if (bSrcTileFlag && bDesTileFlag)
+            if (bSrcIsProp && bDesIsProp)
             {
                 SodaUtil.swapOperatePropAndProp(ref srcTile, ref desTile);
                 m_nAutoMatchNum += 2;
@@ -1906,12 +1900,12 @@ namespace SODA
             }
 
             //when swap prop and elem
-            if (bSrcTileFlag || bDesTileFlag)
+            if (bSrcIsProp || bDesIsProp)
             {
                 // Swapping a prop with a plain element counts only when that combination has an
                 // effect. Otherwise the normal match test below applies.
-                bool bFlag2 = SodaUtil.swapOperatePropAndElem(ref srcTile, ref desTile);
-                if (bFlag2)
+                bool bPropElemSwapped = SodaUtil.swapOperatePropAndElem(ref srcTile, ref desTile);
+                if (bPropElemSwapped)
                 {
                     m_nAutoMatchNum += 3;
                     SodaUtil.swapProp5AndElemTile(ref srcTile, ref desTile);
@@ -1931,14 +1925,14 @@ namespace SODA
             SodaUtil.swapTileInMemory(ref srcTile, ref desTile);
 
             //judge weather can match
-            List<Tile> src0 = new List<Tile>();
-            int srcHorizontalNums = SodaUtil.getHorizontalChain(srcTile, src0);
-            List<Tile> src1 = new List<Tile>();
-            int srcVerticalNums = SodaUtil.getVerticalChain(srcTile, src1);
-            List<Tile> des0 = new List<Tile>();
-            int desHorizontalNums = SodaUtil.getHorizontalChain(desTile, des0);
-            List<Tile> des1 = new List<Tile>();
-            int desVerticalNums = SodaUtil.getVerticalChain(desTile, des1);
+            List<Tile> srcHrzChain = new List<Tile>();
+            int srcHorizontalNums = SodaUtil.getHorizontalChain(srcTile, srcHrzChain);
+            List<Tile> srcVerChain = new List<Tile>();
+            int srcVerticalNums = SodaUtil.getVerticalChain(srcTile, srcVerChain);
+            List<Tile> desHrzChain = new List<Tile>();
+            int desHorizontalNums = SodaUtil.getHorizontalChain(desTile, desHrzChain);
+            List<Tile> desVerChain = new List<Tile>();
+            int desVerticalNums = SodaUtil.getVerticalChain(desTile, desVerChain);
 
             //show swap effect
             if (srcHorizontalNums >= 3 || srcVerticalNums >= 3 ||
@@ -1954,87 +1948,87 @@ namespace SODA
             int nsrcCol = srcTile.m_nCol;
             int key = (int)(MapSize.x * nsrcRow + nsrcCol);
             TileLayer elemLayer = SodaUtil.getLayerByName(TileLayerNames.ELEM);
-            bool bSrcTileMatch = false;
-            bool bFlag = false;
+            bool bDesTileMatch = false;
+            bool bMatch = false;
             //check wether need remove
-            List<Tile> gRes = new List<Tile>();
-            bool _5plusflag = SodaUtil.get5PlusChain(ref src0, ref src1, out gRes);
-            if (!_5plusflag)
+            List<Tile> chain5Plus = new List<Tile>();
+            bool b5PlusFound = SodaUtil.get5PlusChain(ref srcHrzChain, ref srcVerChain, out chain5Plus);
+            if (!b5PlusFound)
             {
-                _5plusflag = SodaUtil.get5PlusChain(ref des0, ref des1, out gRes);
-                if (_5plusflag)
+                b5PlusFound = SodaUtil.get5PlusChain(ref desHrzChain, ref desVerChain, out chain5Plus);
+                if (b5PlusFound)
                 {
-                    bSrcTileMatch = true;
+                    bDesTileMatch = true;
                 }
             }
 
-            if (_5plusflag)
+            if (b5PlusFound)
             {
-                gRes[0].m_enumRewardPropType = enumPROPTYPE.PropType_5;
-                gRes[0].m_strSamekindSubTag = string.Empty;
+                chain5Plus[0].m_enumRewardPropType = enumPROPTYPE.PropType_5;
+                chain5Plus[0].m_strSamekindSubTag = string.Empty;
 
-                if (!bSrcTileMatch)
+                if (!bDesTileMatch)
                 {
-                    bFlag = true;
+                    bMatch = true;
                 }
-                bFlag = true;
-                rewardPropElems(ref gRes, false, 0);
+                bMatch = true;
+                rewardPropElems(ref chain5Plus, false, 0);
                 m_nAutoMatchNum += 5;
             }
             else
             {
-                List<Tile> tRes = new List<Tile>();
-                bool tflag = SodaUtil.getTChain(ref src0, ref src1, out tRes);
-                if (!tflag)
+                List<Tile> chainT = new List<Tile>();
+                bool bTFound = SodaUtil.getTChain(ref srcHrzChain, ref srcVerChain, out chainT);
+                if (!bTFound)
                 {
-                    tflag = SodaUtil.getTChain(ref des0, ref des1, out tRes);
-                    if (tflag)
+                    bTFound = SodaUtil.getTChain(ref desHrzChain, ref desVerChain, out chainT);
+                    if (bTFound)
                     {
-                        bSrcTileMatch = true;
+                        bDesTileMatch = true;
                     }
                 }
-                if (tflag)
+                if (bTFound)
                 {
-                    tRes[0].m_enumRewardPropType = enumPROPTYPE.PropType_T;
-                    if (!bSrcTileMatch)
+                    chainT[0].m_enumRewardPropType = enumPROPTYPE.PropType_T;
+                    if (!bDesTileMatch)
                     {
-                        bFlag = true;
+                        bMatch = true;
                     }
-                    bFlag = true;
-                    rewardPropElems(ref tRes, false, 0);
+                    bMatch = true;
+                    rewardPropElems(ref chainT, false, 0);
                     m_nAutoMatchNum += 3;
 
                 }
                 else
                 {
-                    List<Tile> fRes = new List<Tile>();
-                    bool bFind = SodaUtil.get4Chain(ref src0, ref src1, out fRes);
-                    if (!bFind)
+                    List<Tile> chain4 = new List<Tile>();
+                    bool b4Found = SodaUtil.get4Chain(ref srcHrzChain, ref srcVerChain, out chain4);
+                    if (!b4Found)
                     {
-                        bFind = SodaUtil.get4Chain(ref des0, ref des1, out fRes);
-                        if (bFind)
+                        b4Found = SodaUtil.get4Chain(ref desHrzChain, ref desVerChain, out chain4);
+                        if (b4Found)
                         {
-                            bSrcTileMatch = true;
+                            bDesTileMatch = true;
                         }
                     }
-                    if (bFind)
+                    if (b4Found)
                     {
                         // A horizontal run of 4 rewards 4V and a vertical run rewards 4H. The prop
                         // clears across the line that made it.
                         if (srcHorizontalNums == 4 || desHorizontalNums == 4)
                         {
-                            fRes[0].m_enumRewardPropType = enumPROPTYPE.PropType_4V;
+                            chain4[0].m_enumRewardPropType = enumPROPTYPE.PropType_4V;
                         }
                         else
                         {
-                            fRes[0].m_enumRewardPropType = enumPROPTYPE.PropType_4H;
+                            chain4[0].m_enumRewardPropType = enumPROPTYPE.PropType_4H;
                         }
-                        if (!bSrcTileMatch)
+                        if (!bDesTileMatch)
                         {
-                            bFlag = true;
+                            bMatch = true;
                         }
-                        bFlag = true;
-                        rewardPropElems(ref fRes, false, 0);
+                        bMatch = true;
+                        rewardPropElems(ref chain4, false, 0);
                         m_nAutoMatchNum += 2;
 
                     }
@@ -2048,7 +2042,7 @@ namespace SODA
                             bSquare = SodaUtil.getSquareChain(ref desTile, ref square, ref tileSquare);
                             if (bSquare)
                             {
-                                bSrcTileMatch = true;
+                                bDesTileMatch = true;
                             }
                         }
                         if (bSquare)
@@ -2059,44 +2053,44 @@ namespace SODA
                             ltDescr2.setOnComplete(SodaUtil.setStableFlag).setOnCompleteParam(desTile.gameObject);
 
                             square[0].m_enumRewardPropType = enumPROPTYPE.PropType_FISH;
-                            if (!bSrcTileMatch)
+                            if (!bDesTileMatch)
                             {
-                                bFlag = true;
+                                bMatch = true;
                             }
-                            bFlag = true;
+                            bMatch = true;
                             rewardPropElems(ref square, false, 0);
                             m_nAutoMatchNum += 2;
                         }
                         else
                         {
-                            List<Tile> hRes = new List<Tile>();
-                            bool hFind = SodaUtil.get3Chain(ref src0, ref src1, out hRes);
-                            if (!hFind)
+                            List<Tile> chain3 = new List<Tile>();
+                            bool b3Found = SodaUtil.get3Chain(ref srcHrzChain, ref srcVerChain, out chain3);
+                            if (!b3Found)
                             {
-                                hFind = SodaUtil.get3Chain(ref des0, ref des1, out hRes);
-                                if (hFind)
+                                b3Found = SodaUtil.get3Chain(ref desHrzChain, ref desVerChain, out chain3);
+                                if (b3Found)
                                 {
-                                    bSrcTileMatch = true;
+                                    bDesTileMatch = true;
                                 }
                             }
-                            if (hFind)
+                            if (b3Found)
                             {
-								SodaJamUtil.checkJamFish(ref hRes);
-                                for (int i = 0; i < hRes.Count; i++)
+								SodaJamUtil.checkJamFish(ref chain3);
+                                for (int i = 0; i < chain3.Count; i++)
                                 {
-                                    Tile tile0 = hRes[i];
-                                    tile0.m_nRemoveType = 31;
-                                    SodaUtil.markTileNeedRemove(ref tile0);
+                                    Tile chainTile = chain3[i];
+                                    chainTile.m_nRemoveType = 31;
+                                    SodaUtil.markTileNeedRemove(ref chainTile);
                                 }
 
-								SodaJamUtil.checkGrowJam(ref hRes);
-                                SodaRainbowCakeUtil.checkRainbowCake(ref hRes);
+								SodaJamUtil.checkGrowJam(ref chain3);
+                                SodaRainbowCakeUtil.checkRainbowCake(ref chain3);
 
-                                if (!bSrcTileMatch)
+                                if (!bDesTileMatch)
                                 {
-                                    bFlag = true;
+                                    bMatch = true;
                                 }
-                                bFlag = true;
+                                bMatch = true;
                                 m_nAutoMatchNum += 1;
                             }
                             else
@@ -2107,23 +2101,20 @@ namespace SODA
                 }
             }
             // After the first reward, the other tile's chains are checked too. One swap can then
-            // make two separate matches. bSrcTileMatch means the first match came from the
-            // destination tile.
-            if (bFlag)
+            // make two separate matches.
+            if (bMatch)
             {
                 List<Tile> tmpChain = new List<Tile>();
-                if (bSrcTileMatch)
+                if (bDesTileMatch)
                 {
-                    bool bMatched = checkOperateMatch3(ref srcTile, ref src0, ref src1, out tmpChain);
-                    bFlag |= bMatched;
+                    bMatch |= checkOperateMatch3(ref srcTile, ref srcHrzChain, ref srcVerChain, out tmpChain);
                 }
                 else
                 {
-                    bool bMatched = checkOperateMatch3(ref desTile, ref des0, ref des1, out tmpChain);
-                    bFlag |= bMatched;
+                    bMatch |= checkOperateMatch3(ref desTile, ref desHrzChain, ref desVerChain, out tmpChain);
                 }
             }
-            if (bFlag)
+            if (bMatch)
             {
                 return true;
             }
@@ -2252,7 +2243,7 @@ namespace SODA
 			SodaBubbleUtil.checkRemoveBubble(key);
             DestroyObject(tile.gameObject);
             elemLayer.Tiles[key] = null;
-            enumPROPTYPE enumRewardPorp = tile.m_enumRewardPropType;
+            enumPROPTYPE enumRewardProp = tile.m_enumRewardPropType;
             string strPropElemTag = tile.getRewardPropTag();
             string strDirTag = tile.m_dirTag;
 
@@ -2265,11 +2256,11 @@ namespace SODA
                 delayResetTileRewardFlag(0.1f, headTile);
 
                 tile.m_enumRewardPropType = enumPROPTYPE.PropType_NULL;
-                headTile.m_enumPropType = enumRewardPorp;
+                headTile.m_enumPropType = enumRewardProp;
                 headTile.m_nRow = nrow;
                 headTile.m_nCol = ncol;
                 headTile.m_dirTag = strDirTag;
-                UnityEngine.Vector2 pos = SodaUtil.GetGridIndexPosInWorldSpace(new UnityEngine.Vector2((float)ncol, (float)nrow));
+                UnityEngine.Vector2 pos = SodaUtil.GetGridIndexPosInWorldSpace(new UnityEngine.Vector2(ncol, nrow));
                 headTile.gameObject.transform.position = pos;
                 elemLayer.Tiles[key] = headTile;
                 headTile.m_bStableFlag = true;
@@ -2278,19 +2269,19 @@ namespace SODA
                 m_bGridStableFlag = false;
 
                 // 2T and colour-bomb props drop their colour sub-tag, so they match no colour.
-                if (enumRewardPorp == enumPROPTYPE.PropType_2T || enumRewardPorp == enumPROPTYPE.PropType_5)
+                if (enumRewardProp == enumPROPTYPE.PropType_2T || enumRewardProp == enumPROPTYPE.PropType_5)
                 {
                     headTile.m_strSamekindSubTag = string.Empty;
                     headTile.play5Elementbreath();
                 }
 
-                bool bflag = false;
-                if (enumRewardPorp == enumPROPTYPE.PropType_2T)
+                bool b2TProp = false;
+                if (enumRewardProp == enumPROPTYPE.PropType_2T)
                 {
-                    bflag = true;
+                    b2TProp = true;
                 }
 
-                if (bflag == false)
+                if (b2TProp == false)
                 {
                     ParticleEffectObj peffect = ParticleEffectObj.CreateAndShow(headTile, enumParticleEffectType.EnumPSEffectType_CreateProp);
                     peffect.delayRemoveEffect(0.6f);
@@ -2384,13 +2375,13 @@ namespace SODA
 
             // Target tiles fly to the UI counter. Other tiles play the delete particle only when
             // m_bPlayDelElemEffect is set.
-            bool bflag = LevelDataMapUtil.instance.isTargetType(tile.tag);
-			if (bflag)
+            bool bTargetType = LevelDataMapUtil.instance.isTargetType(tile.tag);
+			if (bTargetType)
             {
                 LevelDataMapUtil.instance.addCollectTargetNum(tile.gameObject.tag, 1);
 
-                UnityEngine.Vector2 point0 = SodaUtil.GetGridIndexPosInWorldSpace(new UnityEngine.Vector2((float)tile.m_nCol, (float)tile.m_nRow));
-                playCollectTargetEffect(tile.gameObject.tag, point0);
+                UnityEngine.Vector2 posTile = SodaUtil.GetGridIndexPosInWorldSpace(new UnityEngine.Vector2(tile.m_nCol, tile.m_nRow));
+                playCollectTargetEffect(tile.gameObject.tag, posTile);
 			}
             else if(tile.m_bPlayDelElemEffect)
             {
@@ -2521,39 +2512,39 @@ namespace SODA
                 || strTag.Contains("netTerrain") || strTag.Contains("elemBear")
                 || strTag.Contains("bubble") || strTag.Contains("jam"))
             {
-                enumParticleEffectType emuPSEffectType = enumParticleEffectType.EnumPSEffectType_NULL;
+                enumParticleEffectType effectType = enumParticleEffectType.EnumPSEffectType_NULL;
                 if (strTag.Contains("ice"))
                 {
-                    emuPSEffectType = enumParticleEffectType.EnumPSEffectType_COLLECTICE;
+                    effectType = enumParticleEffectType.EnumPSEffectType_COLLECTICE;
                 }
                 else if (strTag.Contains("netTerrain"))
                 {
-                    emuPSEffectType = enumParticleEffectType.EnumPSEffectType_COLLECTNETTERRAIN;
+                    effectType = enumParticleEffectType.EnumPSEffectType_COLLECTNETTERRAIN;
                 }
                 else if(strTag.Contains("black")) //blackcoc
                 {
-                    emuPSEffectType = enumParticleEffectType.EnumPSEffectType_COLLECTBLACKCOC;
+                    effectType = enumParticleEffectType.EnumPSEffectType_COLLECTBLACKCOC;
                 }
                 else if (strTag.Contains("coc"))//wihte coc
                 {
-                    emuPSEffectType = enumParticleEffectType.EnumPSEffectType_COLLECTCOC;
+                    effectType = enumParticleEffectType.EnumPSEffectType_COLLECTCOC;
                 }
                 else if (strTag.Contains("elemBear"))
                 {
-                    emuPSEffectType = enumParticleEffectType.EnumPSEffectType_SAVEELEMBEAR;
+                    effectType = enumParticleEffectType.EnumPSEffectType_SAVEELEMBEAR;
                 }
                 else if (strTag.Contains("bubble"))
                 {
-                    emuPSEffectType = enumParticleEffectType.EnumPSEffectType_COLLECTBUBBLE;
+                    effectType = enumParticleEffectType.EnumPSEffectType_COLLECTBUBBLE;
                 }
                 else if (strTag.Contains("jam"))
                 {
-                    emuPSEffectType = enumParticleEffectType.EnumPSEffectType_COLLECTJAM;
+                    effectType = enumParticleEffectType.EnumPSEffectType_COLLECTJAM;
                 }
                 else
                 {
                 }
-                ParticleEffectObj peffect = ParticleEffectObj.CreateAndShow(posEffect, emuPSEffectType);
+                ParticleEffectObj peffect = ParticleEffectObj.CreateAndShow(posEffect, effectType);
                 effectGo = peffect.getEffectGO();
                 peffect.delayRemoveEffect(ftime + 0.2f);
                 ParticleEffectObj peffect2 = ParticleEffectObj.CreateAndShow(posEffect, enumParticleEffectType.EnumPSEffectType_DelElem, strTag);
@@ -2599,7 +2590,7 @@ namespace SODA
             float fdis = fdis0 + fdis1;
             // Flight time grows slower than distance. For example, a 10-unit path gives 10^0.7,
             // about 5.01, times 0.16, about 0.80 s.
-            float fRatio = (float)System.Math.Pow((double)fdis, 0.7);
+            float fRatio = (float)System.Math.Pow(fdis, 0.7);
             float ftime = 0.16f * fRatio;
             
             GameObject effectGo = getCollectEffectTargetObj(strTag, posTargetElem, ftime);
@@ -2646,20 +2637,20 @@ namespace SODA
             LTDescr ltDescr = LeanTween.move(effectGo, ltPath.pts, ftime).setEase(LeanTweenType.easeInQuad).setOrientToPath2d(false);
             ltDescr.setOnComplete(setCollectTargetComplete).setOnCompleteParam(strTag);
              
-			float fScaleRatioFactor1 = 1.3f;
+			float fPopScale = 1.3f;
             if (strTag.Contains(TargetElemTags.MAN) || strTag.Contains(TargetElemTags.BEAR))
             {
-                fScaleRatioFactor1 = 1.1f;
+                fPopScale = 1.1f;
             }
             else if (strTag.Contains(TargetElemTags.NUT))
             {
-                fScaleRatioFactor1 = 1.4f;
+                fPopScale = 1.4f;
             }
             else
             {
             }
 
-            LTDescr ltDescr1 = LeanTween.scale(effectGo, new UnityEngine.Vector3(fScaleRatioFactor1, fScaleRatioFactor1, 1f), 0.03f);
+            LTDescr ltDescr1 = LeanTween.scale(effectGo, new UnityEngine.Vector3(fPopScale, fPopScale, 1f), 0.03f);
             ltDescr1.setOnComplete(() =>
                 {
                     // After a 0.03 s pop, the item shrinks to 0.9 over the rest of the flight,
@@ -2715,7 +2706,7 @@ namespace SODA
                 LevelDataMapUtil.instance.addCollectTargetNum(tile.gameObject.tag, 1);
                 
 				UnityEngine.Vector2 posTargetElem = SodaUtil.GetGridIndexPosInWorldSpace(
-					new UnityEngine.Vector2((float)tile.m_nCol, (float)tile.m_nRow));
+					new UnityEngine.Vector2(tile.m_nCol, tile.m_nRow));
 
 				playCollectTargetEffect(tile.gameObject.tag, posTargetElem);
 			}
@@ -2728,32 +2719,32 @@ namespace SODA
 			tile.m_bStableFlag = true;
 
 
-            TileLayer coclayer = null;
+            TileLayer blockerLayer = null;
             if (tile.gameObject.tag.Contains("coc"))
             {
-                coclayer = SodaUtil.getLayerByName(TileLayerNames.COC);
+                blockerLayer = SodaUtil.getLayerByName(TileLayerNames.COC);
             }
 			else if (tile.gameObject.tag.Contains("trans"))
 			{
-                coclayer = SodaUtil.getLayerByName(TileLayerNames.TRANS);
+                blockerLayer = SodaUtil.getLayerByName(TileLayerNames.TRANS);
 			}
 			else if (tile.gameObject.tag.Contains("cookie"))
 			{
-                coclayer = SodaUtil.getLayerByName(TileLayerNames.COOKIE);
+                blockerLayer = SodaUtil.getLayerByName(TileLayerNames.COOKIE);
 			}
 			else if (tile.gameObject.tag.Contains("ice"))
 			{
-                coclayer = SodaUtil.getLayerByName(TileLayerNames.ICE);
+                blockerLayer = SodaUtil.getLayerByName(TileLayerNames.ICE);
 			}
 			else if( tile.gameObject.tag.Contains("net") && !tile.gameObject.tag.Contains("netTerrain"))
 			{
-                coclayer = SodaUtil.getLayerByName(TileLayerNames.NET);
+                blockerLayer = SodaUtil.getLayerByName(TileLayerNames.NET);
 			}
 			else if (tile.gameObject.tag.Contains("netTerrain"))
 			{
-                coclayer = SodaUtil.getLayerByName(TileLayerNames.NETTERRAIN);
+                blockerLayer = SodaUtil.getLayerByName(TileLayerNames.NETTERRAIN);
 			}
-			if (coclayer == null)
+			if (blockerLayer == null)
 			{
                 CookieLog.Log("delNonBaseElemTile --- error!!!");
 			}
@@ -2767,7 +2758,7 @@ namespace SODA
 			// The old tile is destroyed and its slot cleared before the replacement is created, so
 			// the slot never holds the destroyed tile.
 			DestroyObject(go);
-			coclayer.Tiles[key] = null;
+			blockerLayer.Tiles[key] = null;
             string strNextTag = getNextTag(strTag);
 
 
@@ -2777,9 +2768,9 @@ namespace SODA
                 newTile.m_nRow = nrow;
                 newTile.m_nCol = ncol;
                 newTile.m_dirTag = strDirTag;
-                UnityEngine.Vector2 pos = SodaUtil.GetGridIndexPosInWorldSpace(new UnityEngine.Vector2((float)ncol, (float)nrow));
+                UnityEngine.Vector2 pos = SodaUtil.GetGridIndexPosInWorldSpace(new UnityEngine.Vector2(ncol, nrow));
                 newTile.gameObject.transform.position = pos;
-                coclayer.Tiles[key] = newTile;
+                blockerLayer.Tiles[key] = newTile;
 
                 // Non-ice replacements wobble by rotating +5 then -5 degrees and scale 1.1 there
                 // and back. Ice is swapped without the wobble.
@@ -2848,8 +2839,8 @@ namespace SODA
                             && elemType != enumPROPTYPE.PropType_2T )
                         {
                             tile.m_bHasRemoved = true;
-                            // A T prop is not removed when hit. It is reset and given a 2T reward,
-                            // so it goes off a second time.
+                            // A hit T prop is removed, and its 2T reward puts a new 2T prop in its
+                            // cell, so it goes off a second time.
                             if (elemType == enumPROPTYPE.PropType_T)
                             {
                                 tile.m_enumRewardPropType = enumPROPTYPE.PropType_2T;
@@ -2989,11 +2980,11 @@ namespace SODA
                     Tile tile = elemLayer.Tiles[key];
                     if (tile != null && tile.m_bIsNeedRemove && tile.m_bStableFlag)
                     {
-                        bool bFlag = tile.m_bRemoveAll;
+                        bool bRemoveAll = tile.m_bRemoveAll;
                         enumPROPTYPE elemType = tile.m_enumPropType;
                         int nType = (int)elemType;
-                        if (elemType != enumPROPTYPE.PropType_2T && (int)elemType != 0
-                           && !bFlag)
+                        if (elemType != enumPROPTYPE.PropType_2T && elemType != enumPROPTYPE.PropType_NULL
+                           && !bRemoveAll)
                         {
                             SodaUtil.useProp(tile);
                         }
@@ -3152,7 +3143,7 @@ namespace SODA
                     DestroyObject(goTile);
                     elemLayer.Tiles[key] = null;
 
-                    UnityEngine.Vector2 posTargetElem = SodaUtil.GetGridIndexPosInWorldSpace(new UnityEngine.Vector2((float)x, (float)y));
+                    UnityEngine.Vector2 posTargetElem = SodaUtil.GetGridIndexPosInWorldSpace(new UnityEngine.Vector2(x, y));
 
                     playCollectTargetEffect(strTag, posTargetElem);
                 }
@@ -3164,8 +3155,8 @@ namespace SODA
 		/// </summary>
 		private void removeElemBears()
 		{
-			TileLayer elemLayer = SodaUtil.getLayerByName(TileLayerNames.ELEMBEAR);
-			if (elemLayer == null)
+			TileLayer elemBearLayer = SodaUtil.getLayerByName(TileLayerNames.ELEMBEAR);
+			if (elemBearLayer == null)
 			{
 				return;
 			}
@@ -3182,8 +3173,8 @@ namespace SODA
 				for (int y = nStartY; y < nEndY; y++)
 				{
 					int key = (int)(MapSize.x * y + x);
-					Tile tileTarget = elemLayer.Tiles[key];
-					if (tileTarget == null)
+					Tile elemBearTile = elemBearLayer.Tiles[key];
+					if (elemBearTile == null)
 					{
 						continue;
 					}
@@ -3197,19 +3188,19 @@ namespace SODA
                         bFirst = true;
                         AudioManager.instance.PlayRabbit2Sound();
                     }
-                    ParticleEffectObj ppeffect = ParticleEffectObj.CreateAndShow(tileTarget, enumParticleEffectType.EnumPSEffectType_SAVEELEMBEAR);
+                    ParticleEffectObj ppeffect = ParticleEffectObj.CreateAndShow(elemBearTile, enumParticleEffectType.EnumPSEffectType_SAVEELEMBEAR);
                     float ftime = 1.2f;
 					ppeffect.delayRemoveEffect(ftime);
-                    addTileScore(tileTarget);
-                    LevelDataMapUtil.instance.addCollectTargetNum(tileTarget.m_strTag, 1);
+                    addTileScore(elemBearTile);
+                    LevelDataMapUtil.instance.addCollectTargetNum(elemBearTile.m_strTag, 1);
 
-					GameObject goTile = tileTarget.gameObject;
+					GameObject goTile = elemBearTile.gameObject;
 					DestroyObject(goTile);
-					elemLayer.Tiles[key] = null;
+					elemBearLayer.Tiles[key] = null;
 
                     UnityEngine.Vector2 posTargetElem = ppeffect.gameObject.transform.position;
                     // The fly-to-UI effect waits for the rescue particle to end, after 1.2 s.
-                    StartCoroutine(delayDealBearFun(tileTarget.gameObject.tag, posTargetElem, ftime));
+                    StartCoroutine(delayDealBearFun(elemBearTile.gameObject.tag, posTargetElem, ftime));
 					break;
 				}
 			}
@@ -3557,32 +3548,29 @@ namespace SODA
             // This starts as true and is cleared by the scan below. Any tile that is not stable,
             // except a 2T prop, keeps the whole board unstable for this frame.
             m_bGridStableFlag = true;
-            bool bAcrossFlag = true;
-            bool bAllBearAcrossFlag = true;
-            int ngridRowTo = 0;
-            int ngridColTo = 0;
-            int mapW = (int)MapSize.x;
-            int mapH = (int)MapSize.y;
+            bool bAllProp5Complete = true;
+            bool bAllPropMoveComplete = true;
+            int nStartCol = 0;
+            int nStartRow = 0;
+            int nEndCol = (int)MapSize.x;
+            int nEndRow = (int)MapSize.y;
 
-            // On a big board only the current 9x9 window is scanned. Here ngridRowTo holds the
-            // start column and ngridColTo the start row, because the loops below use r for columns
-            // and c for rows.
+            // On a big board only the current 9x9 window is scanned.
             if (m_bBigBoardFlag == true)
             {
                 subBoardInfo subinfo = m_listSubBoardInfos[m_nCurSubBoardIndex];
-                ngridRowTo = subinfo.m_nStartx;
-                ngridColTo = subinfo.m_nStarty;
-                mapW = ngridRowTo + 9;
-                mapH = ngridColTo + 9;
+                nStartCol = subinfo.m_nStartx;
+                nStartRow = subinfo.m_nStarty;
+                nEndCol = nStartCol + 9;
+                nEndRow = nStartRow + 9;
             }
 
-            for (int r = ngridRowTo; r < mapW; r++)
+            for (int nCol = nStartCol; nCol < nEndCol; nCol++)
             {
-                for (int c = ngridColTo; c < mapH; c++)
+                for (int nRow = nStartRow; nRow < nEndRow; nRow++)
                 {
-                    // The key is row-major. c is the row and r is the column. For example, on a
-                    // board 9 wide, column 3 of row 2 gives key 21.
-                    int nkey = (int)(MapSize.x * c + r);
+                    // The key is row-major. For example, on a board 9 wide, column 3 of row 2 gives key 21.
+                    int nkey = (int)(MapSize.x * nRow + nCol);
 					Tile tile = tileLayer.Tiles[nkey];
                     if (tile == null)
                     {
@@ -3606,18 +3594,18 @@ namespace SODA
                     }
                     if (!tile.m_bUseProp5Complete)
                     {
-                        bAcrossFlag = false;
+                        bAllProp5Complete = false;
                     }
 					if (!tile.m_bMovePropElemComplete)
 					{
-						bAllBearAcrossFlag = false;
+						bAllPropMoveComplete = false;
 					}
 					int nPathLength = tile.m_dropPath.Count;
-					bool bExpression = !tile.m_bStableFlag && !(tile.m_enumPropType == enumPROPTYPE.PropType_2T);
+					bool bTileUnstable = !tile.m_bStableFlag && !(tile.m_enumPropType == enumPROPTYPE.PropType_2T);
 					// Level 135 is kept unstable for the whole time the fish prop is in use. This
 					// holds even when every tile reports stable.
 					bool bextraCond = LevelDataMapUtil.instance.m_nLevelID == 135 && m_bUseFishPropTime;
-					if(bExpression || bextraCond)
+					if(bTileUnstable || bextraCond)
                     {
 						if(tile.m_bIsNeedRemove &&  tile.m_dropPath.Count > 0)
                         {
@@ -3658,8 +3646,8 @@ namespace SODA
 
             // A finished level target sets m_bWin but does not end the game here. The game ends
             // below, once the board has been stable long enough.
-            bool bf0 = LevelDataMapUtil.instance.isLevelTargetFinished();
-            if (bf0)
+            bool bLevelTargetFinished = LevelDataMapUtil.instance.isLevelTargetFinished();
+            if (bLevelTargetFinished)
             {
                 m_bWin = true;
             }
@@ -3762,7 +3750,7 @@ namespace SODA
 			// The removal and drop steps below run only once the board is stable, every prop-move
 			// has finished, and every colour-bomb effect has completed. Running them mid-animation
 			// would act on tiles that are still moving.
-			if(!m_bGridStableFlag || !bAllBearAcrossFlag || !bAcrossFlag)
+			if(!m_bGridStableFlag || !bAllPropMoveComplete || !bAllProp5Complete)
 			{
 				return;
 			}
@@ -3770,7 +3758,7 @@ namespace SODA
 
             bool bSelf = false;
 
-            // Auto-matching is skipped for the frame in which two wrapper props were swapped, so
+            // Auto-matching is skipped from a swap of two wrapper props until the turn ends, so
             // their combined effect is not matched again.
             if (!m_bSwapTwoProp6Flag)
             {
@@ -3795,7 +3783,7 @@ namespace SODA
 
             // Colour-bomb targets are removed only after every target tile reports
             // m_bUseProp5Complete.
-            if (m_bCheckUseProp5 && bAcrossFlag)
+            if (m_bCheckUseProp5 && bAllProp5Complete)
             {
                 m_bCheckUseProp5 = false;
                 RemoveProp5Elem();
@@ -3828,7 +3816,7 @@ namespace SODA
             {
                 m_bSwapTwoProp6Flag = false;
                 m_bOperateFlag = false;
-                if (LevelDataMapUtil.instance.m_nCurMoves > 0 && bf0 == false)
+                if (LevelDataMapUtil.instance.m_nCurMoves > 0 && bLevelTargetFinished == false)
                 {
                     // The praise level comes from points added per match tier in swapOperate and
                     // checkOperateMatch3. For example, a 5-chain (+5) plus a T (+3) gives 8, which
@@ -4085,8 +4073,8 @@ namespace SODA
 			List<Grid> gridChain = new List<Grid>();
 			// The search starts at a random index in the first half, scans forward, then scans
 			// backward from just before that index. Every tile is tried once.
-			int nval0 = UnityEngine.Random.Range(0, allBasicTiles.Count / 2);
-			for (int i = nval0; i < allBasicTiles.Count; i++) 
+			int nSearchStart = UnityEngine.Random.Range(0, allBasicTiles.Count / 2);
+			for (int i = nSearchStart; i < allBasicTiles.Count; i++) 
 			{
 				gridChain.Clear();
 				Tile tile = allBasicTiles[i];
@@ -4098,7 +4086,7 @@ namespace SODA
 			}
 			if (!bFindShuffle) 
 			{
-				for (int i = nval0 - 1; i >= 0; i--) 
+				for (int i = nSearchStart - 1; i >= 0; i--) 
 				{
 					gridChain.Clear();
 					Tile tile = allBasicTiles[i];
@@ -4153,32 +4141,32 @@ namespace SODA
             int ncountOfType = 0;
             Tile[] arrSwapTiles = new Tile[3];
 
-			// The planted tiles are the two ends of the run and either its second or third cell,
+			// The planted tiles are run cells 0 and 3 and either cell 1 or cell 2,
 			// chosen 50/50. For example, chain cells 0, 1 and 3 give a gap of one cell that the
 			// player can fill.
 			int nRandVal = UnityEngine.Random.Range(0, 100);
-			int nIndex = 2;
+			int nGapIndex = 2;
 			if (nRandVal < 50)
 			{
-				nIndex = 1;
+				nGapIndex = 1;
 			}
 			Tile[] matchForSure = new Tile[3];
 			
 			if (bFindShuffle)
 			{
-				int key0 = (int)(MapSize.x * gridChain[0].nRow + gridChain[0].nCol);
-				int key1 = (int)(MapSize.x * gridChain[3].nRow + gridChain[3].nCol);
-				matchForSure[0] = elemLayer.Tiles[key0];
-				matchForSure[2] = elemLayer.Tiles[key1];
-				if(nIndex == 2)
+				int nFirstKey = (int)(MapSize.x * gridChain[0].nRow + gridChain[0].nCol);
+				int nFourthKey = (int)(MapSize.x * gridChain[3].nRow + gridChain[3].nCol);
+				matchForSure[0] = elemLayer.Tiles[nFirstKey];
+				matchForSure[2] = elemLayer.Tiles[nFourthKey];
+				if(nGapIndex == 2)
 				{
-					int key2 = (int)(MapSize.x * gridChain[1].nRow + gridChain[1].nCol);
-					matchForSure[1] = elemLayer.Tiles[key2];
+					int nMiddleKey = (int)(MapSize.x * gridChain[1].nRow + gridChain[1].nCol);
+					matchForSure[1] = elemLayer.Tiles[nMiddleKey];
 				}
 				else
 				{
-					int key2 = (int)(MapSize.x * gridChain[2].nRow + gridChain[2].nCol);
-					matchForSure[1] = elemLayer.Tiles[key2];
+					int nMiddleKey = (int)(MapSize.x * gridChain[2].nRow + gridChain[2].nCol);
+					matchForSure[1] = elemLayer.Tiles[nMiddleKey];
 				}
 			}
 			for (int i = 0; i < allBasicTiles.Count; i++)
@@ -4186,7 +4174,7 @@ namespace SODA
 				Tile swapTile = allBasicTiles[i];
 				if (bFindShuffle)
 				{
-					// Tiles in the run and the three chosen same-colour tiles are kept out of the
+					// The three planted run cells and up to three match-colour tiles are kept out of the
 					// random pairing.
 					if (swapTile == matchForSure[0] || swapTile == matchForSure[1] || swapTile == matchForSure[2])
 					{
@@ -4250,9 +4238,9 @@ namespace SODA
 				Grid gridDes = new Grid(tileDes.m_nRow, tileDes.m_nCol);
 				
 				SodaUtil.swapTileInMemory(ref tileSrc, ref tileDes);
-				bool bFlag00 = checkSelfMatch(tileSrc);
-				bFlag00 |= checkSelfMatch(tileDes);
-				if (!bFlag00)
+				bool bSelfMatch = checkSelfMatch(tileSrc);
+				bSelfMatch |= checkSelfMatch(tileDes);
+				if (!bSelfMatch)
 				{
 					SwapGrid itemStruct;
 					itemStruct.src = gridSrc;
@@ -4324,9 +4312,9 @@ namespace SODA
 			return bFlag;
 		}
 
-        private bool checkSelfMatch(Tile p1)
+        private bool checkSelfMatch(Tile tile)
         {
-            return isCanMatch3(p1);
+            return isCanMatch3(tile);
         }
 
 		/// <summary>
@@ -4342,12 +4330,12 @@ namespace SODA
 			{
 				gridChain.Sort((Grid p1, Grid p2) =>
 				               {
-					int ncol = p1.nCol.CompareTo(p2.nCol);
-					if (ncol == 0)
+					int nCmp = p1.nCol.CompareTo(p2.nCol);
+					if (nCmp == 0)
 					{
 						return p1.nRow.CompareTo(p2.nRow);
 					}
-					return ncol;
+					return nCmp;
 				});
 				return true;
 			}
@@ -4357,12 +4345,12 @@ namespace SODA
 			{
                 gridChain.Sort((Grid p1, Grid p2) =>
                 {
-                    int ncol = p1.nRow.CompareTo(p2.nRow);
-                    if (ncol == 0)
+                    int nCmp = p1.nRow.CompareTo(p2.nRow);
+                    if (nCmp == 0)
                     {
                         return p1.nCol.CompareTo(p2.nCol);
                     }
-                    return ncol;
+                    return nCmp;
                 });
 				return true;
 			}
@@ -4590,8 +4578,8 @@ namespace SODA
 		{
 			TileLayer elemLayer = SodaUtil.getLayerByName(TileLayerNames.ELEM) ;
 
-			TileLayer layer = SodaUtil.getLayerByName(TileLayerNames.BEAR);
-			if (layer == null)
+			TileLayer bearLayer = SodaUtil.getLayerByName(TileLayerNames.BEAR);
+			if (bearLayer == null)
 			{
 				return;
 			}
@@ -4600,14 +4588,14 @@ namespace SODA
 				for (int r = 0; r < this.MapSize.y; r++)
 				{
 					int key = (int)(MapSize.x * r + c);
-					//parepare cookie to del
+					// flag gingermen for updates
 					Tile tileelem = elemLayer.Tiles[key];
 					if (tileelem != null && tileelem.isGingerman())
 					{
 						tileelem.m_bUpdateGingermanFlag = true;
 					}
 					//bear
-					Tile tile = layer.Tiles[key];
+					Tile tile = bearLayer.Tiles[key];
 					if (tile == null)
 					{
 						continue;
@@ -4661,24 +4649,24 @@ namespace SODA
 
 					float fcenterCol = 0f;
 					float fcenterRow = 0f;
-					int num = 0;
+					int nCellCount = 0;
 					
 					for (int ncol = 0; ncol < itorBear.width; ++ncol)
 					{
 						for (int nrow = 0; nrow < itorBear.height; ++nrow)
 						{
-							// A bear's cells go up in rows from its anchor and right in columns.
+							// A bear's cells go down in rows from its anchor and right in columns.
 							// For example, bear2_1 at row 5, column 3 covers columns 3 and 4 of
 							// row 5, with its centre at column 3.5.
 							Grid itorUseGrid = new Grid(r - nrow, c + ncol);
 							itorBear.useGrids.Add(itorUseGrid);
 							fcenterCol += c + ncol;
 							fcenterRow += r - nrow;
-							num += 1;
+							nCellCount += 1;
 						}
 					}
-					itorBear.fCenterCol = fcenterCol / num;
-					itorBear.fCenterRow = fcenterRow / num;
+					itorBear.fCenterCol = fcenterCol / nCellCount;
+					itorBear.fCenterRow = fcenterRow / nCellCount;
 					m_bears.Add(itorBear);
 
                     initBearSprite(tile);
@@ -4771,8 +4759,8 @@ namespace SODA
         private void initWheels()
         {
             TileLayer elemLayer = SodaUtil.getLayerByName(TileLayerNames.ELEM);
-            TileLayer layer = SodaUtil.getLayerByName(TileLayerNames.WHEEL);
-            if (layer == null)
+            TileLayer wheelLayer = SodaUtil.getLayerByName(TileLayerNames.WHEEL);
+            if (wheelLayer == null)
             {
                 return;
             }
@@ -4786,7 +4774,7 @@ namespace SODA
                     {
                         tileelem.m_bUpdateGingermanFlag = true;
                     }
-                    Tile tile = layer.Tiles[key];
+                    Tile tile = wheelLayer.Tiles[key];
                     if (tile == null)
                     {
                         continue;
@@ -4861,16 +4849,14 @@ namespace SODA
             // the element in the cell and puts chocolate on the chocolate layer.
             if (strTag == TargetElemTags.COC2)
             {
-                Tile tile2 = cocLayer.Tiles[nMaxJointKey];
-                GameObject go = tile2.gameObject;
-                DestroyObject(go);
+                DestroyObject(cocLayer.Tiles[nMaxJointKey].gameObject);
                 cocLayer.Tiles[nMaxJointKey] = null;
 
                 Tile tile = SodaUtil.getTileByTag(TargetElemTags.COC2);
                 tile.m_nRow = nrow;
                 tile.m_nCol = ncol;
                 tile.m_dirTag = string.Empty;
-                UnityEngine.Vector2 posNew = SodaUtil.GetGridIndexPosInWorldSpace(new UnityEngine.Vector2((float)ncol, (float)nrow));
+                UnityEngine.Vector2 posNew = SodaUtil.GetGridIndexPosInWorldSpace(new UnityEngine.Vector2(ncol, nrow));
                 tile.gameObject.transform.position = posNew;
                 cocLayer.Tiles[nMaxJointKey] = tile;
                 return;
@@ -4889,7 +4875,7 @@ namespace SODA
 			newTile.m_nRow = nrow;
 			newTile.m_nCol = ncol;
 			newTile.m_dirTag = string.Empty;
-			UnityEngine.Vector2 pos = SodaUtil.GetGridIndexPosInWorldSpace(new UnityEngine.Vector2((float)ncol, (float)nrow));
+			UnityEngine.Vector2 pos = SodaUtil.GetGridIndexPosInWorldSpace(new UnityEngine.Vector2(ncol, nrow));
 			newTile.gameObject.transform.position = pos;
 			cocLayer.Tiles[nMaxJointKey] = newTile;
 			
@@ -5068,8 +5054,8 @@ namespace SODA
             TILEPOINT tileCentPos = paramObjs[1] as TILEPOINT;
             TILEPOINT tileEndPos = paramObjs[2] as TILEPOINT;
             float fDis = UnityEngine.Vector3.Distance(tileCentPos.pos, tileEndPos.pos);
-            float ftime0 = SodaUtil.getShuffleTime2(fDis);
-            LTDescr lTDescr = LeanTween.move(tile.gameObject, tileEndPos.pos, ftime0).setEase(LeanTweenType.easeOutQuad);
+            float fMoveTime = SodaUtil.getShuffleTime2(fDis);
+            LTDescr lTDescr = LeanTween.move(tile.gameObject, tileEndPos.pos, fMoveTime).setEase(LeanTweenType.easeOutQuad);
             lTDescr.setOnComplete(SodaUtil.resetSuffleTileFlag).setOnCompleteParam(tile.gameObject);
         }
         IEnumerator delayGrowJamFun(int nkey, float ftime)
@@ -5085,7 +5071,7 @@ namespace SODA
             }
             int row = nkey / (int)GetInstance().MapSize.x;
             int col = nkey % (int)GetInstance().MapSize.x;
-            UnityEngine.Vector2 posNewTile = SodaUtil.GetGridIndexPosInWorldSpace(new UnityEngine.Vector2((float)col, (float)row));
+            UnityEngine.Vector2 posNewTile = SodaUtil.GetGridIndexPosInWorldSpace(new UnityEngine.Vector2(col, row));
             string strDirTag = string.Empty;
 
 			TileLayer jamLayer = SodaUtil.getLayerByName("jam");
@@ -5102,7 +5088,7 @@ namespace SODA
             LevelDataMapUtil.instance.addCollectTargetNum("jam", 1);
 
             UnityEngine.Vector2 posJamElem = SodaUtil.GetGridIndexPosInWorldSpace(
-                    new UnityEngine.Vector2((float)col, (float)row));
+                    new UnityEngine.Vector2(col, row));
             playCollectTargetEffect("jam", posJamElem);
 
             TileLayer elemLayer = SodaUtil.getLayerByName(TileLayerNames.ELEM);
