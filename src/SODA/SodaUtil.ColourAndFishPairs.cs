@@ -11,48 +11,47 @@ namespace SODA
     /// setUseProp5ReplacePropComplete
     /// </summary>
     public static void setUseProp5ReplacePropComplete(object obj) {
-      // This is a completion callback. The array holds the prop tile, the target and an optional
-      // effect. If the prop tile is null, only the effect is removed, and tartile is used only
-      // when ptile is not null.
+      // This is a completion callback. The array holds the target, its replacement and an
+      // optional effect. If the target is null, only the effect is removed.
       object[] pInfo = obj as object[];
-      Tile ptile = pInfo[0] as Tile;
-      Tile tartile = pInfo[1] as Tile;
-      ParticleEffectObj ppParticleObj = pInfo[2] as ParticleEffectObj;
+      Tile targetTile = pInfo[0] as Tile;
+      Tile replaceTile = pInfo[1] as Tile;
+      ParticleEffectObj effect = pInfo[2] as ParticleEffectObj;
       
-      if (ptile != null) {
-        // The target is marked complete and stable before it is replaced, so the board check does
+      if (targetTile != null) {
+        // The replacement is marked complete and stable before it is put in, so the board check does
         // not treat it as moving.
-        tartile.m_bUseProp5Complete = true;        
-        tartile.m_bStableFlag = true;
+        replaceTile.m_bUseProp5Complete = true;        
+        replaceTile.m_bStableFlag = true;
         
-        replaceTileSrcToDes(ptile, ref tartile);  
+        replaceTileSrcToDes(targetTile, ref replaceTile);  
       }
       
-      if (ppParticleObj != null) {
-        ppParticleObj.delayRemoveEffect(0.25f);
+      if (effect != null) {
+        effect.delayRemoveEffect(0.25f);
       }
       
-      if (ptile == null) {
+      if (targetTile == null) {
         return;
       }
       
       // replace net or netTerrain to show particle effect
-      Tile effecttile = tartile;
-      int r = tartile.m_nRow;
-      int c = tartile.m_nCol;
-      TileLayer playerlayer = getLayerByName("net");
-      TileLayer playerlayer2 = getLayerByName("netTerrain");
+      Tile effecttile = replaceTile;
+      int r = replaceTile.m_nRow;
+      int c = replaceTile.m_nCol;
+      TileLayer netLayer = getLayerByName("net");
+      TileLayer netTerrainLayer = getLayerByName("netTerrain");
       // The key is the row-major index: with MapSize.x 9, row 2, col 3 gives 9*2+3 = 21.
       int nkey = (int)m_tileMapInstance.MapSize.x * r + c;
-      Tile tilePlayer = playerlayer.Tiles[nkey];
-      if (tilePlayer != null) {
-        effecttile = tilePlayer;
+      Tile netTile = netLayer.Tiles[nkey];
+      if (netTile != null) {
+        effecttile = netTile;
       }
-      Tile tilePlayer2 = playerlayer2.Tiles[nkey];
+      Tile netTerrainTile = netTerrainLayer.Tiles[nkey];
       // The effect goes on the top covering layer if there is one; netTerrain wins over net when
       // both exist.
-      if (tilePlayer2 != null) {
-        effecttile = tilePlayer2;
+      if (netTerrainTile != null) {
+        effecttile = netTerrainTile;
       }
       ParticleEffectObj currParticleObj = ParticleEffectObj.CreateAndShow(effecttile, enumParticleEffectType.EnumPSEffectType_BOMBT2);
     } // setUseProp5ReplacePropComplete()
@@ -84,7 +83,7 @@ namespace SODA
     /// </summary>
     public static void fishAnd5Swap(ref Tile srcTile, ref Tile desTile) {
       // For this swap type, the piece whose tag marks it as the fish or the special piece gives
-      // checktag; the other tile (src_t) is the colour bomb. The check on the destination decides
+      // checktag; the other tile (bombTile) is the colour bomb. The check on the destination decides
       // which side is which.
       m_tileMapInstance.m_bCheckUseProp5 = true;
       
@@ -92,27 +91,27 @@ namespace SODA
       Vector3 destilepos = desTile.gameObject.transform.position;
       Vector3 vswappos = (srctilepos+destilepos)/2.0f;
       
-      bool btoleft = true;
+      bool bSrcIsFish = true;
       string srcStr = srcTile.gameObject.tag;
       string desStr = desTile.gameObject.tag;
       if (desStr.Contains("_fish")) {
-        btoleft = false;
+        bSrcIsFish = false;
       }
       
-      Tile src_t = null;
+      Tile bombTile = null;
       Tile fish_t = null;
       string checktag = string.Empty;
       string checktag2 = string.Empty;
       int idx;
       
-      if (btoleft) {
+      if (bSrcIsFish) {
           checktag = srcTile.m_strTag;
-          src_t = desTile;
+          bombTile = desTile;
           fish_t = srcTile;
       }
       else {
           checktag = desTile.m_strTag;
-          src_t = srcTile;
+          bombTile = srcTile;
           fish_t = desTile;
       }
       
@@ -121,12 +120,12 @@ namespace SODA
       idx = checktag.IndexOf('_');
       checktag2 = checktag.Substring(0, idx);
       
-      TileLayer playerlayer = getLayerByName("elem");
-      TileLayer playerlayer_cookie = getLayerByName("cookie");
-      TileLayer playerlayer_coc = getLayerByName("coc");
-      TileLayer playerlayer_trans = getLayerByName("trans");
-      TileLayer playerlayer2 = getLayerByName("net");
-      TileLayer playerlayer3 = getLayerByName("netTerrain");
+      TileLayer elemLayer = getLayerByName("elem");
+      TileLayer cookieLayer = getLayerByName("cookie");
+      TileLayer cocLayer = getLayerByName("coc");
+      TileLayer transLayer = getLayerByName("trans");
+      TileLayer netLayer = getLayerByName("net");
+      TileLayer netTerrainLayer = getLayerByName("netTerrain");
       
       int nStartCol = m_tileMapInstance.getSubBoardStartX();
       int nStartRow = m_tileMapInstance.getSubBoardStartY();
@@ -135,47 +134,47 @@ namespace SODA
       for (int i = nStartRow; i < nEndRow; ++i) {
         for (int j = nStartCol; j < nEndCol; ++j) {
           int nkey = (int)m_tileMapInstance.MapSize.x * i + j;
-          Tile tilePlayer = playerlayer.Tiles[nkey];
-          if (tilePlayer == null) {
+          Tile elemTile = elemLayer.Tiles[nkey];
+          if (elemTile == null) {
             continue;
           }
-          if (tilePlayer.m_bIsNeedRemove) {
+          if (elemTile.m_bIsNeedRemove) {
             continue;
           }
           
           // Cells under a cookie, coc or trans layer are never turned or cleared.
-          Tile tileCookie = playerlayer_cookie.Tiles[nkey];
+          Tile tileCookie = cookieLayer.Tiles[nkey];
           if (tileCookie != null) {
             continue;
           }
           
-          Tile tileCoc = playerlayer_coc.Tiles[nkey];
+          Tile tileCoc = cocLayer.Tiles[nkey];
           if (tileCoc != null) {
             continue;
           }
           
-          Tile tileTrans = playerlayer_trans.Tiles[nkey];
+          Tile tileTrans = transLayer.Tiles[nkey];
           if (tileTrans != null) {
             continue;
           }
           
-          Tile tile2 = playerlayer2.Tiles[nkey];
-          Tile tile3 = playerlayer3.Tiles[nkey];
+          Tile netTile = netLayer.Tiles[nkey];
+          Tile netTerrainTile = netTerrainLayer.Tiles[nkey];
           
           // A plain tile of the matching colour with no net over it is turned into the special
           // piece. A covered cell, or one whose tag only contains the colour, is cleared by
           // useProp5 instead.
-          if (tilePlayer.m_strTag == checktag2 && tile2 == null && tile3 == null) {
+          if (elemTile.m_strTag == checktag2 && netTile == null && netTerrainTile == null) {
             // getTileByTag creates a new tile for each matching cell, so each one gets its own
             // replacement.
             Tile addTile = getTileByTag(checktag);
             addTile.m_enumPropType = enumPROPTYPE.PropType_FISH;
-            useProp5ReplaceProp(src_t, tilePlayer, addTile);
-            SodaJamUtil.checkProp5TargetJamEnable(srcTile, desTile, tilePlayer);
+            useProp5ReplaceProp(bombTile, elemTile, addTile);
+            SodaJamUtil.checkProp5TargetJamEnable(srcTile, desTile, elemTile);
           }
-          else if (tilePlayer.m_strTag.Contains(checktag2)) {           
-            useProp5(src_t, tilePlayer);
-            SodaJamUtil.checkProp5TargetJamEnable(srcTile, desTile, tilePlayer);
+          else if (elemTile.m_strTag.Contains(checktag2)) {           
+            useProp5(bombTile, elemTile);
+            SodaJamUtil.checkProp5TargetJamEnable(srcTile, desTile, elemTile);
           }
           else {
           }
@@ -193,36 +192,36 @@ namespace SODA
       Vector3 destilepos = desTile.gameObject.transform.position;
       Vector3 vswappos = (srctilepos + destilepos) / 2.0f;
             
-      bool btoleft = true;
+      bool bSrcIsT = true;
       string srcStr = srcTile.m_strTag;
       string desStr = desTile.m_strTag;
       if (desStr.Contains("_T")) {
-        btoleft = false;
+        bSrcIsT = false;
       }
       
-      Tile src_t = null;
+      Tile bombTile = null;
       string checktag = string.Empty;
       string checktag2 = string.Empty;
       int idx;
       
-      if (btoleft) {
+      if (bSrcIsT) {
         checktag = srcTile.m_strTag;
-        src_t = desTile;
+        bombTile = desTile;
       }
       else {
         checktag = desTile.m_strTag;
-        src_t = srcTile;
+        bombTile = srcTile;
       }
 
       idx = checktag.IndexOf('_');
       checktag2 = checktag.Substring(0, idx);
 
-      TileLayer playerlayer = getLayerByName("elem");
-      TileLayer playerlayer_cookie = getLayerByName("cookie");
-      TileLayer playerlayer_coc = getLayerByName("coc");
-      TileLayer playerlayer_trans = getLayerByName("trans");
-      TileLayer playerlayer2 = getLayerByName("net");
-      TileLayer playerlayer3 = getLayerByName("netTerrain");
+      TileLayer elemLayer = getLayerByName("elem");
+      TileLayer cookieLayer = getLayerByName("cookie");
+      TileLayer cocLayer = getLayerByName("coc");
+      TileLayer transLayer = getLayerByName("trans");
+      TileLayer netLayer = getLayerByName("net");
+      TileLayer netTerrainLayer = getLayerByName("netTerrain");
 
       int nStartCol = m_tileMapInstance.getSubBoardStartX();
       int nStartRow = m_tileMapInstance.getSubBoardStartY();
@@ -232,41 +231,41 @@ namespace SODA
       for (int i = nStartRow; i < nEndRow; ++i) {
         for (int j = nStartCol; j < nEndCol; ++j) {
           int nkey = (int)m_tileMapInstance.MapSize.x * i + j;
-          Tile tilePlayer = playerlayer.Tiles[nkey];
-          if (tilePlayer == null) {
+          Tile elemTile = elemLayer.Tiles[nkey];
+          if (elemTile == null) {
             continue;
           }
-          if (tilePlayer.m_bIsNeedRemove) {
+          if (elemTile.m_bIsNeedRemove) {
             continue;
           }
 
-          Tile tileCookie = playerlayer_cookie.Tiles[nkey];
+          Tile tileCookie = cookieLayer.Tiles[nkey];
           if (tileCookie != null) {
             continue;
           }
 
-          Tile tileCoc = playerlayer_coc.Tiles[nkey];
+          Tile tileCoc = cocLayer.Tiles[nkey];
           if (tileCoc != null) {
             continue;
           }
 
-          Tile tileTrans = playerlayer_trans.Tiles[nkey];
+          Tile tileTrans = transLayer.Tiles[nkey];
           if (tileTrans != null) {
             continue;
           }
 
-          Tile tile2 = playerlayer2.Tiles[nkey];
-          Tile tile3 = playerlayer3.Tiles[nkey];
+          Tile netTile = netLayer.Tiles[nkey];
+          Tile netTerrainTile = netTerrainLayer.Tiles[nkey];
 
-          if (tilePlayer.m_strTag == checktag2 && tile2 == null && tile3 == null) {
+          if (elemTile.m_strTag == checktag2 && netTile == null && netTerrainTile == null) {
             Tile addTile = getTileByTag(checktag);
             addTile.m_enumPropType = enumPROPTYPE.PropType_T;
-            useProp5ReplaceProp(src_t, tilePlayer, addTile);
-            SodaJamUtil.checkProp5TargetJamEnable(srcTile, desTile, tilePlayer);
+            useProp5ReplaceProp(bombTile, elemTile, addTile);
+            SodaJamUtil.checkProp5TargetJamEnable(srcTile, desTile, elemTile);
           }
-          else if (tilePlayer.m_strTag.Contains(checktag2)) {
-            useProp5(src_t, tilePlayer);
-            SodaJamUtil.checkProp5TargetJamEnable(srcTile, desTile, tilePlayer);
+          else if (elemTile.m_strTag.Contains(checktag2)) {
+            useProp5(bombTile, elemTile);
+            SodaJamUtil.checkProp5TargetJamEnable(srcTile, desTile, elemTile);
           }
           else {
           }         
@@ -288,37 +287,37 @@ namespace SODA
     public static void swap4Vand5(ref Tile srcTile, ref Tile desTile) {
       m_tileMapInstance.m_bCheckUseProp5 = true;
   
-      bool btoleft = true;
+      bool bSrcIsLine = true;
       string srcStr = srcTile.m_strTag;
       string desStr = desTile.m_strTag;
       // Either line type on the destination side means the source tile is the colour bomb.
       if (desStr.Contains("_4V") || desStr.Contains("_4H")) {
-        btoleft = false;
+        bSrcIsLine = false;
       }
 
-      Tile src_t = null;
+      Tile bombTile = null;
       string checktag = string.Empty;
       string checktag2 = string.Empty;
       int idx;
       
-      if (btoleft) {
+      if (bSrcIsLine) {
         checktag = srcTile.m_strTag;
-        src_t = desTile;
+        bombTile = desTile;
       }
       else {
         checktag = desTile.m_strTag;
-        src_t = srcTile;
+        bombTile = srcTile;
       }
 
       idx = checktag.IndexOf('_');
       checktag2 = checktag.Substring(0, idx);
 
-      TileLayer playerlayer = getLayerByName("elem");
-      TileLayer playerlayer_cookie = getLayerByName("cookie");
-      TileLayer playerlayer_coc = getLayerByName("coc");
-      TileLayer playerlayer_trans = getLayerByName("trans");
-      TileLayer playerlayer2 = getLayerByName("net");
-      TileLayer playerlayer3 = getLayerByName("netTerrain");
+      TileLayer elemLayer = getLayerByName("elem");
+      TileLayer cookieLayer = getLayerByName("cookie");
+      TileLayer cocLayer = getLayerByName("coc");
+      TileLayer transLayer = getLayerByName("trans");
+      TileLayer netLayer = getLayerByName("net");
+      TileLayer netTerrainLayer = getLayerByName("netTerrain");
 
       int nStartCol = m_tileMapInstance.getSubBoardStartX();
       int nStartRow = m_tileMapInstance.getSubBoardStartY();
@@ -328,54 +327,54 @@ namespace SODA
       for (int i = nStartRow; i < nEndRow; ++i) {
         for (int j = nStartCol; j < nEndCol; ++j) {
           int nkey = (int)m_tileMapInstance.MapSize.x * i + j;
-          Tile tilePlayer = playerlayer.Tiles[nkey];
-          if (tilePlayer == null) {
+          Tile elemTile = elemLayer.Tiles[nkey];
+          if (elemTile == null) {
             continue;
           }
-          if (tilePlayer.m_bIsNeedRemove) {
+          if (elemTile.m_bIsNeedRemove) {
             continue;
           }
 
-          Tile tileCookie = playerlayer_cookie.Tiles[nkey];
+          Tile tileCookie = cookieLayer.Tiles[nkey];
           if (tileCookie != null) {
             continue;
           }
 
-          Tile tileCoc = playerlayer_coc.Tiles[nkey];
+          Tile tileCoc = cocLayer.Tiles[nkey];
           if (tileCoc != null) {
             continue;
           }
 
-          Tile tileTrans = playerlayer_trans.Tiles[nkey];
+          Tile tileTrans = transLayer.Tiles[nkey];
           if (tileTrans != null) {
             continue;
           }
 
-          Tile tile2 = playerlayer2.Tiles[nkey];
-          Tile tile3 = playerlayer3.Tiles[nkey];
+          Tile netTile = netLayer.Tiles[nkey];
+          Tile netTerrainTile = netTerrainLayer.Tiles[nkey];
 
-          if (tilePlayer.m_strTag == checktag2 && tile2 == null && tile3 == null) {
+          if (elemTile.m_strTag == checktag2 && netTile == null && netTerrainTile == null) {
             Tile addTile = null;
             // Each turned tile picks horizontal or vertical with even chances, 0-49 for H and
             // 50-99 for V.
             int rndV = UnityEngine.Random.Range(0, 100);
             if (rndV < 50) {
-              string fishcheck = checktag2 + "_4H";
-              addTile = getTileByTag(fishcheck);
+              string strLineTag = checktag2 + "_4H";
+              addTile = getTileByTag(strLineTag);
               addTile.m_enumPropType = enumPROPTYPE.PropType_4H;
             }
             else {
-              string fishcheck = checktag2 + "_4V";
-              addTile = getTileByTag(fishcheck);
+              string strLineTag = checktag2 + "_4V";
+              addTile = getTileByTag(strLineTag);
               addTile.m_enumPropType = enumPROPTYPE.PropType_4V;
             }
 
-            useProp5ReplaceProp(src_t, tilePlayer, addTile);
-            SodaJamUtil.checkProp5TargetJamEnable(srcTile, desTile, tilePlayer);
+            useProp5ReplaceProp(bombTile, elemTile, addTile);
+            SodaJamUtil.checkProp5TargetJamEnable(srcTile, desTile, elemTile);
           }
-          else if (tilePlayer.m_strTag.Contains(checktag2)) {
-            useProp5(src_t, tilePlayer);
-            SodaJamUtil.checkProp5TargetJamEnable(srcTile, desTile, tilePlayer);
+          else if (elemTile.m_strTag.Contains(checktag2)) {
+            useProp5(bombTile, elemTile);
+            SodaJamUtil.checkProp5TargetJamEnable(srcTile, desTile, elemTile);
           }
           else {
           }
@@ -392,15 +391,14 @@ namespace SODA
       Vector3 destilepos = desTile.gameObject.transform.position;
       Vector3 vswappos = (srctilepos + destilepos) / 2.0f;
             
-      bool btoleft = true;
+      bool bSrcIsT = true;
       string srcStr = srcTile.gameObject.tag;
       string desStr = desTile.gameObject.tag;
       if (desStr.Contains("_T")) {
-        btoleft = false;
+        bSrcIsT = false;
       }
       
-      // Both swapped tiles are marked for removal before the scan, so when their tags match they
-      // are skipped as pieces that have already been used.
+      // Both swapped tiles are marked for removal before the scan, which does not check the mark.
       markTileNeedRemove(ref srcTile);
       markTileNeedRemove(ref desTile);
       
@@ -409,7 +407,7 @@ namespace SODA
       string checktag3;
       string type2;
       int idx;
-      if (btoleft) {
+      if (bSrcIsT) {
         checktag = srcTile.gameObject.tag;
         checktag2 = desTile.gameObject.tag;
       }
@@ -425,7 +423,7 @@ namespace SODA
       idx = checktag2.IndexOf('_');
       type2 = checktag2.Substring(0, idx);
 
-      TileLayer playerlayer = getLayerByName("elem");
+      TileLayer elemLayer = getLayerByName("elem");
       
       int nStartCol = m_tileMapInstance.getSubBoardStartX();
       int nStartRow = m_tileMapInstance.getSubBoardStartY();
@@ -434,13 +432,13 @@ namespace SODA
       for (int i = nStartRow; i < nEndRow; ++i) {
         for (int j = nStartCol; j < nEndCol; ++j) {
           int nkey = (int)m_tileMapInstance.MapSize.x * i + j;
-          Tile tilePlayer = playerlayer.Tiles[nkey];
-          if (tilePlayer != null) {
+          Tile elemTile = elemLayer.Tiles[nkey];
+          if (elemTile != null) {
             // This uses gameObject.tag, unlike the bomb-5 handlers, which use m_strTag.
-            if (tilePlayer.gameObject.tag == checktag3 || tilePlayer.gameObject.tag == type2) {
+            if (elemTile.gameObject.tag == checktag3 || elemTile.gameObject.tag == type2) {
               Tile newTile = getTileByTag(checktag);
               newTile.m_enumPropType = enumPROPTYPE.PropType_T;
-              replaceTileSrcToDes(tilePlayer, ref newTile);
+              replaceTileSrcToDes(elemTile, ref newTile);
             }
           }
         }
@@ -455,11 +453,11 @@ namespace SODA
       Vector3 destilepos = desTile.gameObject.transform.position;
       Vector3 vswappos = (srctilepos + destilepos) / 2.0f;
             
-      bool btoleft = true;
+      bool bSrcIsLine = true;
       string srcStr = srcTile.gameObject.tag;
       string desStr = desTile.gameObject.tag;
       if (desStr.Contains("_4H")) {
-        btoleft = false;
+        bSrcIsLine = false;
       }
       
       markTileNeedRemove(ref srcTile);
@@ -470,7 +468,7 @@ namespace SODA
       string checktag3;
       string type2;
       int idx;
-      if (btoleft) {
+      if (bSrcIsLine) {
         checktag = srcTile.gameObject.tag;
         checktag2 = desTile.gameObject.tag;
       }
@@ -484,7 +482,7 @@ namespace SODA
       idx = checktag2.IndexOf('_');
       type2 = checktag2.Substring(0, idx);
 
-      TileLayer playerlayer = getLayerByName("elem");
+      TileLayer elemLayer = getLayerByName("elem");
       
       int nStartCol = m_tileMapInstance.getSubBoardStartX();
       int nStartRow = m_tileMapInstance.getSubBoardStartY();
@@ -493,9 +491,9 @@ namespace SODA
       for (int i = nStartRow; i < nEndRow; ++i) {
         for (int j = nStartCol; j < nEndCol; ++j) {
           int nkey = (int)m_tileMapInstance.MapSize.x * i + j;
-          Tile tilePlayer = playerlayer.Tiles[nkey];
-          if (tilePlayer != null) {
-            if (tilePlayer.gameObject.tag == checktag3 || tilePlayer.gameObject.tag == type2) {
+          Tile elemTile = elemLayer.Tiles[nkey];
+          if (elemTile != null) {
+            if (elemTile.gameObject.tag == checktag3 || elemTile.gameObject.tag == type2) {
               Tile newTile = null;
               int rndV = UnityEngine.Random.Range(0, 100);
               // Half the tiles keep the swapped piece's own tag, 4H; the others are built as
@@ -505,12 +503,12 @@ namespace SODA
                 newTile.m_enumPropType = enumPROPTYPE.PropType_4H;
               }
               else {
-                string fishcheck = checktag3 + "_4V";
-                newTile = getTileByTag(fishcheck);
+                string strLineTag = checktag3 + "_4V";
+                newTile = getTileByTag(strLineTag);
                 newTile.m_enumPropType = enumPROPTYPE.PropType_4V;
               }
 
-              replaceTileSrcToDes(tilePlayer, ref newTile);
+              replaceTileSrcToDes(elemTile, ref newTile);
             }
           }
         }
@@ -521,11 +519,11 @@ namespace SODA
     /// swap4Vand6() where:4V+6
     /// </summary>
     public static void swap4Vand6(ref Tile srcTile, ref Tile desTile) {            
-      bool btoleft = true;
+      bool bSrcIsLine = true;
       string srcStr = srcTile.gameObject.tag;
       string desStr = desTile.gameObject.tag;
       if (desStr.Contains("_4V")) {
-        btoleft = false;
+        bSrcIsLine = false;
       }
       
       markTileNeedRemove(ref srcTile);
@@ -536,7 +534,7 @@ namespace SODA
       string checktag3;
       string type2;
       int idx;
-      if (btoleft) {
+      if (bSrcIsLine) {
         checktag = srcTile.gameObject.tag;
         checktag2 = desTile.gameObject.tag;
       }
@@ -550,7 +548,7 @@ namespace SODA
       idx = checktag2.IndexOf('_');
       type2 = checktag2.Substring(0, idx);
 
-      TileLayer playerlayer = getLayerByName("elem");
+      TileLayer elemLayer = getLayerByName("elem");
       
       int nStartCol = m_tileMapInstance.getSubBoardStartX();
       int nStartRow = m_tileMapInstance.getSubBoardStartY();
@@ -559,9 +557,9 @@ namespace SODA
       for (int i = nStartRow; i < nEndRow; ++i) {
         for (int j = nStartCol; j < nEndCol; ++j) {
           int nkey = (int)m_tileMapInstance.MapSize.x * i + j;
-          Tile tilePlayer = playerlayer.Tiles[nkey];
-          if (tilePlayer != null) {
-            if (tilePlayer.gameObject.tag == checktag3 || tilePlayer.gameObject.tag == type2) {
+          Tile elemTile = elemLayer.Tiles[nkey];
+          if (elemTile != null) {
+            if (elemTile.gameObject.tag == checktag3 || elemTile.gameObject.tag == type2) {
               Tile newTile = null;
               int rndV = UnityEngine.Random.Range(0, 100);
               if (rndV < 50) {
@@ -569,12 +567,12 @@ namespace SODA
                 newTile.m_enumPropType = enumPROPTYPE.PropType_4V;
               }
               else {
-                string fishcheck = checktag3 + "_4H";
-                newTile = getTileByTag(fishcheck);
+                string strLineTag = checktag3 + "_4H";
+                newTile = getTileByTag(strLineTag);
                 newTile.m_enumPropType = enumPROPTYPE.PropType_4H;
               }
 
-              replaceTileSrcToDes(tilePlayer, ref newTile);
+              replaceTileSrcToDes(elemTile, ref newTile);
             }
           }
         }
@@ -588,11 +586,9 @@ namespace SODA
       m_tileMapInstance.m_bUseFishPropTime = true;
       Tile fishTile = srcTile;
       
-      bool btoleft = true;
       string srcStr = srcTile.gameObject.tag;
       string desStr = desTile.gameObject.tag;
       if (desStr.Contains("_fish")) {
-        btoleft = false;
         fishTile = desTile;
       }
      
@@ -619,28 +615,28 @@ namespace SODA
       float ftime = getFishFlyTime(f);
       
       // 实现fish targetTIle 闪烁效果
-      ParticleEffectObj pRemoveParticleEffectObjT = ParticleEffectObj.CreateAndShow(targetTile, enumParticleEffectType.EnumPSEffectType_FishSel);
-      pRemoveParticleEffectObjT.delayRemoveEffect(ftime);
+      ParticleEffectObj targetSelEffect = ParticleEffectObj.CreateAndShow(targetTile, enumParticleEffectType.EnumPSEffectType_FishSel);
+      targetSelEffect.delayRemoveEffect(ftime);
       
-      ParticleEffectObj pRemoveParticleEffectObj = ParticleEffectObj.CreateAndShow(fishTile, enumParticleEffectType.EnumPSEffectType_FISHFLY_HV);
-      GameObject ptileGo = pRemoveParticleEffectObj.getEffectGO();
-      pRemoveParticleEffectObj.delayRemoveEffect(ftime);
+      ParticleEffectObj flyEffect = ParticleEffectObj.CreateAndShow(fishTile, enumParticleEffectType.EnumPSEffectType_FISHFLY_HV);
+      GameObject flyEffectGo = flyEffect.getEffectGO();
+      flyEffect.delayRemoveEffect(ftime);
       
       if (fishTile.m_bJamBeeFlag) {
-        SodaJamUtil.addBeeJamToTile(pRemoveParticleEffectObj);
+        SodaJamUtil.addBeeJamToTile(flyEffect);
       }
 
       LTBezierPath flyPath = getFishFlyPath(begintilepos, endtilepos);
       // The effect object, not the fish tile, moves along the path, because both swapped tiles are
       // destroyed below while the flight is still running.
-      LTDescr pBezierPath = LeanTween.move(ptileGo, flyPath.pts, ftime).setOrientToPath2d(true);
+      LTDescr flyTween = LeanTween.move(flyEffectGo, flyPath.pts, ftime).setOrientToPath2d(true);
       FISHTARGETINFO fishTargetInfo = new FISHTARGETINFO();
       // Only the world position is stored; the grid cell is worked out again when the flight ends,
       // after the tiles may have shifted.
       fishTargetInfo.pos = targetTile.transform.position;
       fishTargetInfo.bJamFish = fishTile.m_bNeedGrowJam;      
       object[] pnParamObjs = { fishTargetInfo };
-      pBezierPath.setOnComplete(setUseFishVComplete).setOnCompleteParam(pnParamObjs);
+      flyTween.setOnComplete(setUseFishVComplete).setOnCompleteParam(pnParamObjs);
             
       // Setting the prop type to NULL before Destroy stops a destroyed tile from being fired again
       // as a prop while Unity waits until the end of the frame to remove it.
@@ -660,10 +656,10 @@ namespace SODA
       FISHTARGETINFO fishTargetInfo = pInfo[0] as FISHTARGETINFO;
       // The row comes from the clamped index, so a target just off the board still maps to a valid
       // column; the horizontal handler does not clamp.
-      Vector2 ptworld = TransformPositionToGridIndex(fishTargetInfo.pos);
-      ptworld = ClampGridIndex(ptworld);
-      int tilerow = (int)ptworld.y;
-      int tilecol = (int)ptworld.x;
+      Vector2 gridIndex = TransformPositionToGridIndex(fishTargetInfo.pos);
+      gridIndex = ClampGridIndex(gridIndex);
+      int tilerow = (int)gridIndex.y;
+      int tilecol = (int)gridIndex.x;
       
       Vector2 p = new Vector2(fishTargetInfo.pos.x, fishTargetInfo.pos.y);
       useEffect(p, enumParticleEffectType.EnumPSEffectType_EFFECT4V);
@@ -672,33 +668,33 @@ namespace SODA
       resetFishTargetGrid(tilekey);
       
       bool bJam = SodaJamUtil.isJamGrid(tilekey);
-      TileLayer playerlayer = getLayerByName("elem");
+      TileLayer elemLayer = getLayerByName("elem");
       
       int nStartCol = m_tileMapInstance.getSubBoardStartX();
       int nStartRow = m_tileMapInstance.getSubBoardStartY();
       int nEndCol = m_tileMapInstance.getSubBoardEndX();
       int nEndRow = m_tileMapInstance.getSubBoardEndY();
 
-      // Clears upward from the target row to the sub-board start, then the next loop goes
-      // downward. A pretzel key stops that direction after its own cell is cleared, and 2T pieces
+      // Clears downward from the target row to the sub-board start, then the next loop goes
+      // upward. A pretzel key stops that direction after its own cell is cleared, and 2T pieces
       // are skipped without being cleared.
       for (int i = tilerow; i >= nStartRow; --i) {
         // check pretzel
         int key = (int)m_tileMapInstance.MapSize.x * i + tilecol;
         bool bIsPretzelKey = SodaPretzelUtil.isPretzelKey(key);
 
-        Tile t = playerlayer.Tiles[key];
-        if (t != null) {
+        Tile elemTile = elemLayer.Tiles[key];
+        if (elemTile != null) {
           // Skipping with continue means a 2T piece never stops the sweep; cells past it are still
           // cleared, and a pretzel on the same key is not checked.
-          if (t.m_enumPropType == enumPROPTYPE.PropType_2T) {
+          if (elemTile.m_enumPropType == enumPROPTYPE.PropType_2T) {
             continue;
           }
 
-          if (t.m_enumPropType == enumPROPTYPE.PropType_NULL) {
+          if (elemTile.m_enumPropType == enumPROPTYPE.PropType_NULL) {
             // Plain tiles get remove type 3; prop tiles keep their own type so that
             // useRemovePropInKey fires their effect.
-            t.m_nRemoveType = 3;
+            elemTile.m_nRemoveType = 3;
           }
         }
 
@@ -719,14 +715,14 @@ namespace SODA
         int key = (int)m_tileMapInstance.MapSize.x * i + tilecol;
         bool bIsPretzelKey = SodaPretzelUtil.isPretzelKey(key);
 
-        Tile t = playerlayer.Tiles[key];
-        if (t != null) {
-          if (t.m_enumPropType == enumPROPTYPE.PropType_2T) {
+        Tile elemTile = elemLayer.Tiles[key];
+        if (elemTile != null) {
+          if (elemTile.m_enumPropType == enumPROPTYPE.PropType_2T) {
             continue;
           }
 
-          if (t.m_enumPropType == enumPROPTYPE.PropType_NULL) {
-            t.m_nRemoveType = 3;
+          if (elemTile.m_enumPropType == enumPROPTYPE.PropType_NULL) {
+            elemTile.m_nRemoveType = 3;
           }
         }
 
@@ -742,7 +738,7 @@ namespace SODA
       } // for (i)      
       
       // Both flags are reset only after the sweep, so the board stays unstable until the fish
-      // lands; an early return in the swap leaves m_bUseFishPropTime set.
+      // lands.
       m_tileMapInstance.m_bUseFishPropTime = false;      
       m_tileMapInstance.m_fStableTime = 0;
     } // setUseFishVComplete()
@@ -754,11 +750,9 @@ namespace SODA
       m_tileMapInstance.m_bUseFishPropTime = true;      
       Tile fishTile = srcTile;
       
-      bool btoleft = true;
       string srcStr = srcTile.gameObject.tag;
       string desStr = desTile.gameObject.tag;
       if (desStr.Contains("_fish")) {
-        btoleft = false;
         fishTile = desTile;
       }
      
@@ -779,25 +773,25 @@ namespace SODA
       float ftime = getFishFlyTime(f);
       
       // 实现fish targetTIle 闪烁效果
-      ParticleEffectObj pRemoveParticleEffectObjT = ParticleEffectObj.CreateAndShow(targetTile, enumParticleEffectType.EnumPSEffectType_FishSel);
-      pRemoveParticleEffectObjT.delayRemoveEffect(ftime);
+      ParticleEffectObj targetSelEffect = ParticleEffectObj.CreateAndShow(targetTile, enumParticleEffectType.EnumPSEffectType_FishSel);
+      targetSelEffect.delayRemoveEffect(ftime);
 	  
-	  ParticleEffectObj pRemoveParticleEffectObj = ParticleEffectObj.CreateAndShow(fishTile, enumParticleEffectType.EnumPSEffectType_FISHFLY_HV);
-      GameObject ptileGo = pRemoveParticleEffectObj.getEffectGO();
+	  ParticleEffectObj flyEffect = ParticleEffectObj.CreateAndShow(fishTile, enumParticleEffectType.EnumPSEffectType_FISHFLY_HV);
+      GameObject flyEffectGo = flyEffect.getEffectGO();
       // 加蜜蜂
-      pRemoveParticleEffectObj.delayRemoveEffect(ftime);
+      flyEffect.delayRemoveEffect(ftime);
       
       if (fishTile.m_bJamBeeFlag) {
-        SodaJamUtil.addBeeJamToTile(pRemoveParticleEffectObj);
+        SodaJamUtil.addBeeJamToTile(flyEffect);
       }
       
       LTBezierPath flyPath = getFishFlyPath(begintilepos, endtilepos);
-      LTDescr pBezierPath = LeanTween.move(ptileGo, flyPath.pts, ftime).setOrientToPath2d(true);
+      LTDescr flyTween = LeanTween.move(flyEffectGo, flyPath.pts, ftime).setOrientToPath2d(true);
       FISHTARGETINFO fishTargetInfo = new FISHTARGETINFO();
       fishTargetInfo.pos = targetTile.transform.position;
       fishTargetInfo.bJamFish = fishTile.m_bNeedGrowJam;      
       object[] pnParamObjs = { fishTargetInfo };
-      pBezierPath.setOnComplete(setUseFishHComplete).setOnCompleteParam(pnParamObjs);
+      flyTween.setOnComplete(setUseFishHComplete).setOnCompleteParam(pnParamObjs);
             
       srcTile.m_enumPropType = enumPROPTYPE.PropType_NULL;
       GameObject.DestroyObject(srcTile.gameObject);
@@ -814,9 +808,9 @@ namespace SODA
       object[] pInfo = obj as object[];
       FISHTARGETINFO fishTargetInfo = pInfo[0] as FISHTARGETINFO;
       // This position is not clamped, so a target outside the grid gives a key outside the board.
-      Vector2 ptworld = TransformPositionToGridIndex(fishTargetInfo.pos);
-      int tilerow = (int)ptworld.y;
-      int tilecol = (int)ptworld.x;
+      Vector2 gridIndex = TransformPositionToGridIndex(fishTargetInfo.pos);
+      int tilerow = (int)gridIndex.y;
+      int tilecol = (int)gridIndex.x;
       
       Vector2 p = new Vector2(fishTargetInfo.pos.x, fishTargetInfo.pos.y);
       useEffect(p, enumParticleEffectType.EnumPSEffectType_EFFECT4H);
@@ -825,7 +819,7 @@ namespace SODA
       resetFishTargetGrid(tilekey);
       
       bool bJam = SodaJamUtil.isJamGrid(tilekey);
-      TileLayer playerlayer = getLayerByName("elem");
+      TileLayer elemLayer = getLayerByName("elem");
       
       int nStartCol = m_tileMapInstance.getSubBoardStartX();
       int nStartRow = m_tileMapInstance.getSubBoardStartY();
@@ -837,14 +831,14 @@ namespace SODA
         int key = (int)m_tileMapInstance.MapSize.x * tilerow + i;
         bool bIsPretzelKey = SodaPretzelUtil.isPretzelKey(key);
 
-        Tile t = playerlayer.Tiles[key];
-        if (t != null) {
-          if (t.m_enumPropType == enumPROPTYPE.PropType_2T) {
+        Tile elemTile = elemLayer.Tiles[key];
+        if (elemTile != null) {
+          if (elemTile.m_enumPropType == enumPROPTYPE.PropType_2T) {
             continue;
           }
 
-          if (t.m_enumPropType == enumPROPTYPE.PropType_NULL) {
-            t.m_nRemoveType = 3;
+          if (elemTile.m_enumPropType == enumPROPTYPE.PropType_NULL) {
+            elemTile.m_nRemoveType = 3;
           }
         }
 
@@ -865,14 +859,14 @@ namespace SODA
         int key = (int)m_tileMapInstance.MapSize.x * tilerow + i;
         bool bIsPretzelKey = SodaPretzelUtil.isPretzelKey(key);
 
-        Tile t = playerlayer.Tiles[key];
-        if (t != null) {
-          if (t.m_enumPropType == enumPROPTYPE.PropType_2T) {
+        Tile elemTile = elemLayer.Tiles[key];
+        if (elemTile != null) {
+          if (elemTile.m_enumPropType == enumPROPTYPE.PropType_2T) {
             continue;
           }
 
-          if (t.m_enumPropType == enumPROPTYPE.PropType_NULL) {
-            t.m_nRemoveType = 3;
+          if (elemTile.m_enumPropType == enumPROPTYPE.PropType_NULL) {
+            elemTile.m_nRemoveType = 3;
           }
         }
 
@@ -935,12 +929,12 @@ namespace SODA
         return;
       }
       
-      bool bJamP = SodaJamUtil.isJamGridByTile(srcTile);
-      bool bJamF = SodaJamUtil.isJamGridByTile(desTile);
+      bool bSrcJam = SodaJamUtil.isJamGridByTile(srcTile);
+      bool bDesJam = SodaJamUtil.isJamGridByTile(desTile);
       
       // If either cell is jam, both tiles grow jam and carry bees. This must be set before the
       // handlers below read these flags.
-      if (bJamP || bJamF) {
+      if (bSrcJam || bDesJam) {
         srcTile.m_bNeedGrowJam = true;
         desTile.m_bNeedGrowJam = true;
         

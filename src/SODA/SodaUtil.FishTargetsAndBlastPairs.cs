@@ -16,17 +16,17 @@ public partial class SodaUtil
 	{
 		tile = null;
 		int levelId = LevelDataMapUtil.instance.m_nLevelID;
-		bool flag = false;
+		bool bIsTarget = false;
 		
 		//nut1
-		flag = LevelDataMapUtil.instance.isTargetType("nut1");
-		flag |= LevelDataMapUtil.instance.isTargetType("nut2");
-		if (flag)
+		bIsTarget = LevelDataMapUtil.instance.isTargetType("nut1");
+		bIsTarget |= LevelDataMapUtil.instance.isTargetType("nut2");
+		if (bIsTarget)
 		{
 			// Nut goals pick their tile through the nut-row helper; if that finds nothing, the
 			// search moves on to the other goals.
-			bool bSelChessFish = selectRandomTile_nutRow(out tile);
-			if (bSelChessFish)
+			bool bFoundNutTile = selectRandomTile_nutRow(out tile);
+			if (bFoundNutTile)
 			{
 				return enumTILETYPE.TileType_ELEM;
 			}
@@ -34,10 +34,10 @@ public partial class SodaUtil
 
 		List<Tile> tileList;
 		//net
-		flag = LevelDataMapUtil.instance.isTargetType("net");
+		bIsTarget = LevelDataMapUtil.instance.isTargetType("net");
 		int count = 0;
 		bool bFlag = false;
-		if (flag)
+		if (bIsTarget)
 		{
 			getAllTilesByLayerName("net", out tileList);
 			// Sorting before the scan makes the pick the first eligible tile in the sorted order,
@@ -56,8 +56,8 @@ public partial class SodaUtil
 		}
 		
 		//netTerrain
-		flag = LevelDataMapUtil.instance.isTargetType("netTerrain");
-		if (flag)
+		bIsTarget = LevelDataMapUtil.instance.isTargetType("netTerrain");
+		if (bIsTarget)
 		{
 			getAllTilesByLayerName("netTerrain", out tileList);
 			sortFishTargetList(ref fishProp, ref tileList);
@@ -74,9 +74,9 @@ public partial class SodaUtil
 		}
 
 		//coc
-		flag = LevelDataMapUtil.instance.isTargetType("coc1");
+		bIsTarget = LevelDataMapUtil.instance.isTargetType("coc1");
 		bool bBlackCoc = LevelDataMapUtil.instance.isTargetType("blackcoc");
-		if (flag || bBlackCoc)
+		if (bIsTarget || bBlackCoc)
 		{
 			getAllTilesByLayerName("coc", out tileList);
 			sortFishTargetList(ref fishProp, ref tileList);
@@ -93,8 +93,8 @@ public partial class SodaUtil
 		}
 		
 		//cookie
-		flag = LevelDataMapUtil.instance.isTargetType("cookie1");
-		if (flag)
+		bIsTarget = LevelDataMapUtil.instance.isTargetType("cookie1");
+		if (bIsTarget)
 		{
 			getAllTilesByLayerName("cookie", out tileList);
 			sortFishTargetList(ref fishProp, ref tileList);
@@ -111,8 +111,8 @@ public partial class SodaUtil
 		}
 
 		//ice
-		flag = LevelDataMapUtil.instance.isTargetType("ice1");
-		if (flag)
+		bIsTarget = LevelDataMapUtil.instance.isTargetType("ice1");
+		if (bIsTarget)
 		{
 			getAllTilesByLayerName("ice", out tileList);
 			sortFishTargetList(ref fishProp, ref tileList);
@@ -129,9 +129,9 @@ public partial class SodaUtil
 		}
 		
 		//elem
-		flag = LevelTargetInfoLoader.getInstance().hasElemLayerTarget(levelId);
+		bIsTarget = LevelTargetInfoLoader.getInstance().hasElemLayerTarget(levelId);
 		bool bBalloon = LevelDataMapUtil.instance.isTargetType("balloon");
-		if (flag || bBalloon)
+		if (bIsTarget || bBalloon)
 		{
 			getAllTilesByLayerName("elem", out tileList);
 			sortFishTargetList(ref fishProp, ref tileList);
@@ -143,8 +143,8 @@ public partial class SodaUtil
 				{
 					// An elem tile is picked only if its own tag is a level goal, so ordinary
 					// pieces on a balloon or elem-goal level are passed over.
-					bool tf = LevelDataMapUtil.instance.isTargetType(tile.m_strTag);
-					if(tf)
+					bool bIsGoalTag = LevelDataMapUtil.instance.isTargetType(tile.m_strTag);
+					if(bIsGoalTag)
 					{
 						bFlag = true;
 						return enumTILETYPE.TileType_ELEM;
@@ -154,8 +154,8 @@ public partial class SodaUtil
 		}
 		
 		//trance
-		flag = LevelDataMapUtil.instance.isTargetType("trans1");
-		if (flag)
+		bIsTarget = LevelDataMapUtil.instance.isTargetType("trans1");
+		if (bIsTarget)
 		{
 			getAllTilesByLayerName("trans", out tileList);
 			sortFishTargetList(ref fishProp, ref tileList);
@@ -172,8 +172,8 @@ public partial class SodaUtil
 		}
 
 		//bubble
-		flag = LevelDataMapUtil.instance.isTargetType("bubble");
-		if (flag)
+		bIsTarget = LevelDataMapUtil.instance.isTargetType("bubble");
+		if (bIsTarget)
 		{
 			getAllTilesByLayerName("bubble", out tileList);
 			sortFishTargetList(ref fishProp, ref tileList);
@@ -439,37 +439,37 @@ public partial class SodaUtil
  
 	/// <summary>
 	/// Three fish result: one for each swapped tile, and a third built from the destination tile's
-	/// tag, placed at the centre of the destination cell (the +0.5 offset).
+	/// tag, placed half a unit right of and above the destination cell's centre (the +0.5 offset).
 	/// </summary>
 	public static void twoFishSwap(ref Tile srcTile, ref Tile desTile)
 	{
 		string tag = desTile.tag;
-		Tile eatElemTile = getTileByTag(tag);
-		eatElemTile.m_bGridElemFlag = false;
+		Tile thirdFishTile = getTileByTag(tag);
+		thirdFishTile.m_bGridElemFlag = false;
 		
 		Vector2 pos = GetGridIndexPosInWorldSpace(new Vector2(desTile.m_nCol, desTile.m_nRow));
-		eatElemTile.gameObject.transform.position = new Vector3(pos.x + 0.5f, pos.y + 0.5f, 0);
+		thirdFishTile.gameObject.transform.position = new Vector3(pos.x + 0.5f, pos.y + 0.5f, 0);
 		
-		Vector3 v1 = srcTile.gameObject.transform.position;
-		Vector3 v2 = desTile.gameObject.transform.position;
-		Vector3 v = (v1 + v2) / 2.0f;	
-		Vector2 v3 = new Vector2(v.x,v.y);
+		Vector3 posSrc = srcTile.gameObject.transform.position;
+		Vector3 posDes = desTile.gameObject.transform.position;
+		Vector3 posMid = (posSrc + posDes) / 2.0f;	
+		Vector2 v3 = new Vector2(posMid.x,posMid.y);
 		useEffect(v3, enumParticleEffectType.EnumPSEffectType_CreateProp);
 		//! jamProp		
 		
-		bool bJamEnable1 = SodaJamUtil.isJamGridByTile(srcTile);
-		bool bJamEnable2 = SodaJamUtil.isJamGridByTile(desTile);
+		bool bSrcJam = SodaJamUtil.isJamGridByTile(srcTile);
+		bool bDesJam = SodaJamUtil.isJamGridByTile(desTile);
 		// Jam on either swapped cell makes all three fish carry jam.
-		if (bJamEnable1 || bJamEnable2)
+		if (bSrcJam || bDesJam)
 		{
 			srcTile.m_bJamBeeFlag = true;
 			desTile.m_bJamBeeFlag = true;
-			eatElemTile.m_bJamBeeFlag = true;
+			thirdFishTile.m_bJamBeeFlag = true;
 		}
 		
 		useFish(srcTile);
 		useFish(desTile);
-		useFish(eatElemTile);
+		useFish(thirdFishTile);
 	}
 	
 //! 4hv与T的交换
@@ -483,14 +483,14 @@ public partial class SodaUtil
 		srcTile.m_bStableFlag = false;
 		desTile.m_bStableFlag = false;
 		
-		LTDescr ltDesrc = LeanTween.move(srcTile.gameObject, v, 0.25f);
+		LTDescr ltDescr = LeanTween.move(srcTile.gameObject, v, 0.25f);
 		LeanTween.move(desTile.gameObject, v, 0.25f);
 		object[] o = new object[2];
 		o[0] = srcTile;
 		o[1] = desTile;
 		// The completion callback is attached only to the source tween. Both tweens last 0.25 s,
 		// so they finish together.
-		ltDesrc.setOnComplete(set4HVAndTSwapComplete).setOnCompleteParam(o);
+		ltDescr.setOnComplete(set4HVAndTSwapComplete).setOnCompleteParam(o);
 	}
 	
 	public static void set4HVAndTSwapComplete(object obj)
@@ -543,8 +543,8 @@ public partial class SodaUtil
 			int newCol = desCol + i;
 			if (newCol < nStartX || newCol > nEndX - 1)
 				continue;
-			// The upward ray includes the destination row and the downward ray starts one row
-			// below it, so no cell is cleared twice in a column.
+			// The downward ray includes the destination row and the upward ray starts one row
+			// above it, so no cell is cleared twice in a column.
 			for (int row = desRow; row >= nStartY; row--)
 			{
 				key = (int)(m_tileMapInstance.MapSize.x * row + newCol);
@@ -713,12 +713,12 @@ public partial class SodaUtil
 		srcTile.m_bStableFlag = false;
 		desTile.m_bStableFlag = false;
 		
-		LTDescr ltDesrc = LeanTween.move(srcTile.gameObject, v, 0.25f);
+		LTDescr ltDescr = LeanTween.move(srcTile.gameObject, v, 0.25f);
 		LeanTween.move(desTile.gameObject, v, 0.25f);
 		object[] o = new object[2];
 		o[0] = srcTile;
 		o[1] = desTile;
-		ltDesrc.setOnComplete(setTwoBombTSwapComplete).setOnCompleteParam(o);
+		ltDescr.setOnComplete(setTwoBombTSwapComplete).setOnCompleteParam(o);
 	}
 	
 	public static void setTwoBombTSwapComplete(object obj)
@@ -788,15 +788,15 @@ public partial class SodaUtil
 		// flag also lets the expanding rings spread jam.
 		if (bSrcJam || bDesJam)
 		{	
-			int key1 = (int)(m_tileMapInstance.MapSize.x * srcTile.m_nRow + srcTile.m_nCol);
-			int key2 = (int)(m_tileMapInstance.MapSize.x * desTile.m_nRow + desTile.m_nCol);
+			int nSrcKey = (int)(m_tileMapInstance.MapSize.x * srcTile.m_nRow + srcTile.m_nCol);
+			int nDesKey = (int)(m_tileMapInstance.MapSize.x * desTile.m_nRow + desTile.m_nCol);
 			if (!bSrcJam && bDesJam)
 			{
-				SodaJamUtil.delayGrowJam(key1, 0.15f);
+				SodaJamUtil.delayGrowJam(nSrcKey, 0.15f);
 			}
 			if (bSrcJam && !bDesJam)
 			{
-				SodaJamUtil.delayGrowJam(key2, 0.15f);
+				SodaJamUtil.delayGrowJam(nDesKey, 0.15f);
 			}
 			m_tileMapInstance.m_bSwapJamProp5 = true;
 		}

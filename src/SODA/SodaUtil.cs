@@ -21,10 +21,10 @@ namespace SODA
                 }
             }
 
-            TileLayer net = getLayerByName("netTerrain");
-            if (net != null)
+            TileLayer layerNetTerrain = getLayerByName("netTerrain");
+            if (layerNetTerrain != null)
             {
-                Tile curTile = net.Tiles[nKey];
+                Tile curTile = layerNetTerrain.Tiles[nKey];
                 if (curTile != null && !curTile.m_bIsNeedRemove)
                 {
                     curTile.m_bIsNeedRemove = true;
@@ -220,13 +220,13 @@ namespace SODA
                     Tile curElem = layerelem.Tiles[index];
                     if (curElem == null) continue;
 
-                    int nDropCount2 = curElem.m_dropPath.Count;
+                    int nDropCount = curElem.m_dropPath.Count;
 
                     // Only settled pieces take part. A piece that is already marked for removal,
                     // still moving as a prop, or still following a drop path is skipped, so a
                     // chain is never counted while it is falling.
-                    bool bisOK = !curElem.m_bIsNeedRemove && curElem.m_bMovePropElemComplete && nDropCount2 <= 0;
-                    if (!bisOK) continue;
+                    bool bIsSettled = !curElem.m_bIsNeedRemove && curElem.m_bMovePropElemComplete && nDropCount <= 0;
+                    if (!bIsSettled) continue;
 
                     hrzCheckList.Clear();
                     verCheckList.Clear();
@@ -279,8 +279,8 @@ namespace SODA
                             if (bFindflag4)
                             {
                                 resChain2.Clear();
-                                bool bFindMatch = isCanAutoMatch5(ref resChain, ref resChain2);
-                                if (bFindMatch)
+                                bool bCanMatch5 = isCanAutoMatch5(ref resChain, ref resChain2);
+                                if (bCanMatch5)
                                 {
                                     int nModifytile = getModifyPropTilepos(ref resChain2);
                                     resChain2[nModifytile].m_enumRewardPropType = enumPROPTYPE.PropType_5;
@@ -290,8 +290,8 @@ namespace SODA
                                 }
                                 else
                                 {
-                                    bool bFindMatchT = isCanAutoMatchT(ref resChain, ref resChain2);
-                                    if (bFindMatchT)
+                                    bool bCanMatchT = isCanAutoMatchT(ref resChain, ref resChain2);
+                                    if (bCanMatchT)
                                     {
                                         int nModifytile = getModifyPropTilepos(ref resChain2);
                                         resChain2[nModifytile].m_enumRewardPropType = enumPROPTYPE.PropType_T;
@@ -321,8 +321,8 @@ namespace SODA
                                 if (bFindFlagSquare)
                                 {
                                     resChain2.Clear();
-                                    bool bFindMatch = isCanAutoMatch5(ref squCheckList, ref resChain2);
-                                    if (bFindMatch)
+                                    bool bCanMatch5 = isCanAutoMatch5(ref squCheckList, ref resChain2);
+                                    if (bCanMatch5)
                                     {
                                         int nModifytile = getModifyPropTilepos(ref resChain2);
                                         resChain2[nModifytile].m_enumRewardPropType = enumPROPTYPE.PropType_5;
@@ -332,8 +332,8 @@ namespace SODA
                                     }
                                     else
                                     {
-                                        bool bFindMatchT = isCanAutoMatchT(ref squCheckList, ref resChain2);
-                                        if (bFindMatchT)
+                                        bool bCanMatchT = isCanAutoMatchT(ref squCheckList, ref resChain2);
+                                        if (bCanMatchT)
                                         {
                                             int nModifytile = getModifyPropTilepos(ref resChain2);
                                             resChain2[nModifytile].m_enumRewardPropType = enumPROPTYPE.PropType_T;
@@ -344,8 +344,8 @@ namespace SODA
                                         else
                                         {
                                             bool bVflag = false;
-                                            bool bFindMatchF = isCanAutoMatch4(ref squCheckList, ref resChain2, out bVflag);
-                                            if (bFindMatchF)
+                                            bool bCanMatch4 = isCanAutoMatch4(ref squCheckList, ref resChain2, out bVflag);
+                                            if (bCanMatch4)
                                             {
                                                 int nModifytile = getModifyPropTilepos(ref resChain2);
                                                 if (bVflag)
@@ -371,8 +371,8 @@ namespace SODA
                                     if (bFindflag3)
                                     {
                                         resChain2.Clear();
-                                        bool bFindMatch = isCanAutoMatch5(ref resChain, ref resChain2);
-                                        if (bFindMatch)
+                                        bool bCanMatch5 = isCanAutoMatch5(ref resChain, ref resChain2);
+                                        if (bCanMatch5)
                                         {
                                             int nModifytile = getModifyPropTilepos(ref resChain2);
                                             resChain2[nModifytile].m_enumRewardPropType = enumPROPTYPE.PropType_5;
@@ -382,8 +382,8 @@ namespace SODA
                                         }
                                         else
                                         {
-                                            bool bFindMatchT = isCanAutoMatchT(ref resChain, ref resChain2);
-                                            if (bFindMatchT)
+                                            bool bCanMatchT = isCanAutoMatchT(ref resChain, ref resChain2);
+                                            if (bCanMatchT)
                                             {
                                                 int nModifytile = getModifyPropTilepos(ref resChain2);
                                                 resChain2[nModifytile].m_enumRewardPropType = enumPROPTYPE.PropType_T;
@@ -393,8 +393,8 @@ namespace SODA
                                             else
                                             {
                                                 bool bVflag = false;
-                                                bool bFindMatchF = isCanAutoMatch4(ref resChain, ref resChain2, out bVflag);
-                                                if (bFindMatchF)
+                                                bool bCanMatch4 = isCanAutoMatch4(ref resChain, ref resChain2, out bVflag);
+                                                if (bCanMatch4)
                                                 {
                                                     int nModifytile = getModifyPropTilepos(ref resChain2);
                                                     if (bVflag)
@@ -650,7 +650,7 @@ namespace SODA
 
             while (true)
             {
-                bool bDropCtrl_1 = true;
+                bool bNoneSpawned = true;
 
                 foreach (string strTag in m_tileMapInstance.m_dictTilesDir.Keys)
                 {
@@ -658,8 +658,8 @@ namespace SODA
                     Tile curTileHead = curList[0];
 
                     int nRowTop = curTileHead.m_nRow;
-                    int nCoiTop = curTileHead.m_nCol;
-                    int indexTop = (int)(m_tileMapInstance.MapSize.x * nRowTop + nCoiTop);
+                    int nColTop = curTileHead.m_nCol;
+                    int indexTop = (int)(m_tileMapInstance.MapSize.x * nRowTop + nColTop);
 
                     if (layersoda != null)
                     {
@@ -670,9 +670,9 @@ namespace SODA
                     }
 
                     Tile elemTile = layerelem.Tiles[indexTop];
-                    if (elemTile == null && isCanDropGrid(nRowTop, nCoiTop))
+                    if (elemTile == null && isCanDropGrid(nRowTop, nColTop))
                     {
-                        enumDropDir eDropDir = getGridDropDir(nRowTop, nCoiTop);
+                        enumDropDir eDropDir = getGridDropDir(nRowTop, nColTop);
                         switch (eDropDir)
                         {
                             // Each spawn moves the start point one more cell back against the drop
@@ -713,7 +713,7 @@ namespace SODA
                                 // available, the normal random tile is used instead.
                                 if (nutInfoTile.tag == "nutIn")
                                 {
-                                    bool getRet = getRandomNutTile(out nextTile, nCoiTop);
+                                    bool getRet = getRandomNutTile(out nextTile, nColTop);
                                     if (getRet)
                                         bModifyNutTile = true;
                                 }
@@ -741,19 +741,19 @@ namespace SODA
                             nextTile = getRandomTile(out strElemTag);
                         }
 
-                        int index = (int)(m_tileMapInstance.MapSize.x * nRowTop + nCoiTop);
+                        int index = (int)(m_tileMapInstance.MapSize.x * nRowTop + nColTop);
 
                         nextTile.m_nRow = nRowTop;
-                        nextTile.m_nCol = nCoiTop;
+                        nextTile.m_nCol = nColTop;
                         nextTile.m_dirTag = strTag;
 
-                        Vector2 posStart = GetGridIndexPosInWorldSpace(new Vector2(nCoiTop + nRoundx, nRowTop + nRoundy));
+                        Vector2 posStart = GetGridIndexPosInWorldSpace(new Vector2(nColTop + nRoundx, nRowTop + nRoundy));
                         nextTile.gameObject.transform.position = posStart;
 
                         // The new piece takes the grid cell at once, so the next pass sees the
                         // cell as filled even while the piece is still moving there.
                         layerelem.Tiles[index] = nextTile;
-                        Vector2 posEnd = GetGridIndexPosInWorldSpace(new Vector2(nCoiTop, nRowTop));
+                        Vector2 posEnd = GetGridIndexPosInWorldSpace(new Vector2(nColTop, nRowTop));
 
                         // A two-point path from the off-grid start to the head cell, so the piece
                         // slides in instead of appearing in place.
@@ -761,12 +761,12 @@ namespace SODA
                         nextTile.m_dropPath.Add(posEnd);
                         nextTile.drop();
 
-                        bDropCtrl_1 = false;
+                        bNoneSpawned = false;
                         m_tileMapInstance.m_bGridStableFlag = false;
                     }
                 }
 
-                if (bDropCtrl_1)
+                if (bNoneSpawned)
                     break;
             }
 
@@ -788,41 +788,39 @@ namespace SODA
                 return;
 
             int nOderDropDepth = 1;
-            bool bDropCtrl_1 = true;
 
             foreach (string strTag in m_tileMapInstance.m_dictTilesDir.Keys)
             {
                 List<Tile> curList = m_tileMapInstance.m_dictTilesDir[strTag];
                 int nRowTop = curList[curList.Count - 1].m_nRow;
-                int nCoiTop = curList[curList.Count - 1].m_nCol;
-                int index = (int)(m_tileMapInstance.MapSize.x * nRowTop + nCoiTop);
+                int nColTop = curList[curList.Count - 1].m_nCol;
+                int index = (int)(m_tileMapInstance.MapSize.x * nRowTop + nColTop);
 
                 Tile layerSodaTile = layersoda.Tiles[index];
                 if (layerSodaTile == null)
                     continue;
 
                 Tile elemTile = layerelem.Tiles[index];
-                if (elemTile == null && isCanDropGrid(nRowTop, nCoiTop))
+                if (elemTile == null && isCanDropGrid(nRowTop, nColTop))
                 {
                     string strElemTag;
                     Tile nextTile = getRandomTile(out strElemTag);
 
-                    int indexNext = (int)(m_tileMapInstance.MapSize.x * nRowTop + nCoiTop);
+                    int indexNext = (int)(m_tileMapInstance.MapSize.x * nRowTop + nColTop);
 
                     nextTile.m_nRow = nRowTop;
-                    nextTile.m_nCol = nCoiTop;
+                    nextTile.m_nCol = nColTop;
                     nextTile.m_dirTag = strTag;
 
-                    Vector2 posStart = GetGridIndexPosInWorldSpace(new Vector2(nCoiTop, nRowTop - nOderDropDepth));
+                    Vector2 posStart = GetGridIndexPosInWorldSpace(new Vector2(nColTop, nRowTop - nOderDropDepth));
                     nextTile.gameObject.transform.position = posStart;
 
                     layerelem.Tiles[indexNext] = nextTile;
-                    Vector2 posEnd = GetGridIndexPosInWorldSpace(new Vector2(nCoiTop, nRowTop));
+                    Vector2 posEnd = GetGridIndexPosInWorldSpace(new Vector2(nColTop, nRowTop));
 
                     nextTile.m_dropPath.Add(posStart);
                     nextTile.m_dropPath.Add(posEnd);
                     nextTile.drop();
-                    bDropCtrl_1 = false;
                     // Stops after one spawn, so the cells under liquid fill one piece per call.
                     break;
                 }
@@ -846,14 +844,14 @@ namespace SODA
         {
             TileLayer layerelem = getLayerByName("elem");
 
-            Tile elem5Tile = layerelem.Tiles[nKey];
+            Tile elemTile = layerelem.Tiles[nKey];
 
-            if (elem5Tile != null && elem5Tile.isCanMoveProp() && 
-                elem5Tile.m_strTag == "elem_5")
+            if (elemTile != null && elemTile.isCanMoveProp() && 
+                elemTile.m_strTag == "elem_5")
             {
-                m_tileMapInstance.m_listActiveProp5s.Add(elem5Tile);
-                ParticleEffectObj.CreateAndShow(elem5Tile, enumParticleEffectType.EnumPSEffectType_BOMBT2);
-                ParticleEffectObj.CreateAndShow(elem5Tile, enumParticleEffectType.EnumPSEffectType_PROP5_ENERGY);
+                m_tileMapInstance.m_listActiveProp5s.Add(elemTile);
+                ParticleEffectObj.CreateAndShow(elemTile, enumParticleEffectType.EnumPSEffectType_BOMBT2);
+                ParticleEffectObj.CreateAndShow(elemTile, enumParticleEffectType.EnumPSEffectType_PROP5_ENERGY);
                 return;
             }            
 
@@ -865,15 +863,15 @@ namespace SODA
             TileLayer netterrain = getLayerByName("netTerrain");
             TileLayer bubbleLayer = getLayerByName("bubble");
             
-            if (elem5Tile != null)
+            if (elemTile != null)
             {
                 // A piece that is already being removed is left alone, so two hits on the same
                 // cell do not remove it twice.
-                if (elem5Tile.m_bIsNeedRemove)
+                if (elemTile.m_bIsNeedRemove)
                 {
-                    if (elem5Tile.m_bHasRemoved)
+                    if (elemTile.m_bHasRemoved)
                     {
-                        elem5Tile.m_bHasRemoved = false;
+                        elemTile.m_bHasRemoved = false;
                         CookieLog.Log("--1---?????????--------" + nKey.ToString());
                     }
 
@@ -882,10 +880,10 @@ namespace SODA
 
                 // Nut and rainbow cake pieces cannot be hit by a power-up, and neither can
                 // obstacles on their cell.
-                if (elem5Tile.m_strTag.Contains("nut"))
+                if (elemTile.m_strTag.Contains("nut"))
                     return;
 
-                if (elem5Tile.m_strTag.Contains("rainbowcake"))
+                if (elemTile.m_strTag.Contains("rainbowcake"))
                     return;
             }
 
@@ -896,8 +894,8 @@ namespace SODA
                 {
                     // When a covering obstacle absorbs the hit, the piece under it has its
                     // prop-use flag cleared.
-                    if (elem5Tile != null)
-                        elem5Tile.m_bUsedProp5Flag = false;
+                    if (elemTile != null)
+                        elemTile.m_bUsedProp5Flag = false;
 
                     if (!netTile.m_bIsNeedRemove)
                     {
@@ -922,8 +920,8 @@ namespace SODA
                 Tile netTerrainTile = netterrain.Tiles[nKey];
                 if (netTerrainTile != null)
                 {
-                    if (elem5Tile != null)
-                        elem5Tile.m_bUsedProp5Flag = false;
+                    if (elemTile != null)
+                        elemTile.m_bUsedProp5Flag = false;
 
                     if (!netTerrainTile.m_bIsNeedRemove)
                     {
@@ -953,8 +951,8 @@ namespace SODA
                 Tile transTile = layerTrans.Tiles[nKey];
                 if (transTile != null)
                 {
-                    if (elem5Tile != null)
-                        elem5Tile.m_bUsedProp5Flag = false;
+                    if (elemTile != null)
+                        elemTile.m_bUsedProp5Flag = false;
 
                     if (!transTile.m_bIsNeedRemove)
                     {
@@ -980,8 +978,8 @@ namespace SODA
                 Tile cookieTile = cookieLayer.Tiles[nKey];
                 if (cookieTile != null)
                 {
-                    if (elem5Tile != null)
-                        elem5Tile.m_bUsedProp5Flag = false;
+                    if (elemTile != null)
+                        elemTile.m_bUsedProp5Flag = false;
 
                     if (!cookieTile.m_bIsNeedRemove)
                     {
@@ -1007,8 +1005,8 @@ namespace SODA
                 Tile cocTile = layercoc.Tiles[nKey];
                 if (cocTile != null)
                 {
-                    if (elem5Tile != null)
-                        elem5Tile.m_bUsedProp5Flag = false;
+                    if (elemTile != null)
+                        elemTile.m_bUsedProp5Flag = false;
 
                     if (!cocTile.m_bIsNeedRemove)
                     {
@@ -1080,21 +1078,21 @@ namespace SODA
                 }
             }
 
-            if (elem5Tile != null && !elem5Tile.m_bIsNeedRemove)
+            if (elemTile != null && !elemTile.m_bIsNeedRemove)
             {
                 // A non-zero remove type means removal is already planned, so even a booster only
                 // marks the piece. Pieces with a prop are also only marked, so that their effect
                 // can still fire.
-                bool bCanRemove = elem5Tile.m_nRemoveType != 0;
+                bool bHasRemoveType = elemTile.m_nRemoveType != 0;
 
-                if(bBoosterFlag && !bCanRemove && (elem5Tile.m_enumPropType == enumPROPTYPE.PropType_None))
+                if(bBoosterFlag && !bHasRemoveType && (elemTile.m_enumPropType == enumPROPTYPE.PropType_None))
                 {
-                    elem5Tile.m_bIsNeedRemove = true;
-                    m_tileMapInstance.removeTile(elem5Tile.gameObject);
+                    elemTile.m_bIsNeedRemove = true;
+                    m_tileMapInstance.removeTile(elemTile.gameObject);
                 }                        
                 else
                 {
-                    markTileNeedRemove(ref elem5Tile);
+                    markTileNeedRemove(ref elemTile);
                 }                        
 
                 return;
@@ -1137,8 +1135,6 @@ namespace SODA
         /// </summary>
         public static void useSodaBottle(Tile bottletile)
         {
-            int nRow = bottletile.m_nRow;
-            int nCol = bottletile.m_nRow;
             int nSodaHeightIndex = getSodaLine();
 
             if (nSodaHeightIndex >= m_tileMapInstance.MapSize.y - 1)
