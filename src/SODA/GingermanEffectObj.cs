@@ -18,17 +18,17 @@ namespace SODA
 	public class GingermanEffectObj : MonoBehaviour
 	{
 		public string m_strTileTag = string.Empty;
-		public bool m_bFlag = false;
+		public bool m_bCollected = false;
 		public enumGingermanEffectType m_effectType = enumGingermanEffectType.EnumGingermanEffectType_Jump;
 
-		public static GingermanEffectObj CreateAndShow (Vector2 worldPos, string tileTag, bool bFlag)
+		public static GingermanEffectObj CreateAndShow (Vector2 worldPos, string tileTag, bool bCollected)
 		{
 			GameObject go = new GameObject ();
 			go.name = "gingermanEffect_" + tileTag;
 			go.AddComponent<SpriteRenderer> ();
 			GingermanEffectObj effect = go.AddComponent<GingermanEffectObj> ();
 			effect.m_strTileTag = tileTag;
-			effect.m_bFlag = bFlag;
+			effect.m_bCollected = bCollected;
 			go.transform.position = new Vector3 (worldPos.x, worldPos.y, 0f);
 			return effect;
 		}

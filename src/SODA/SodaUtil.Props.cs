@@ -269,9 +269,8 @@ namespace SODA
 			FISHTARGETINFO fishTargetInfo = new FISHTARGETINFO ();
 			fishTargetInfo.pos = posEnd;
 			fishTargetInfo.bJamFish = fishTile.m_bNeedGrowJam || fishTile.m_bJamBeeFlag;
-			object[] pnParamObjs = { fishTargetInfo };
 			LeanTween.move (flyEffect.getEffectGO (), getFishFlyPath (posBegin, posEnd).pts, fTime).setOrientToPath2d (true)
-				.setOnComplete (onLand).setOnCompleteParam (pnParamObjs);
+				.setOnComplete (onLand).setOnCompleteParam (new object[] { fishTargetInfo });
 		}
 
 		// The cell a landing fish hits, worked out again from the stored position.

@@ -110,9 +110,9 @@ namespace SODA
 			Vector2 posFirst = GetGridIndexPosInWorldSpace (new Vector2 (tileMap.getSubBoardStartX (), tileMap.getSubBoardStartY ()));
 			Vector2 posLast = GetGridIndexPosInWorldSpace (new Vector2 (tileMap.getSubBoardEndX () - 1, tileMap.getSubBoardEndY () - 1));
 			TILEPOINT centre = new TILEPOINT ();
-			centre.pos = (Vector3)((posFirst + posLast) / 2f);
+			centre.pos = (posFirst + posLast) / 2f;
 			TILEPOINT end = new TILEPOINT ();
-			end.pos = (Vector3)GetGridIndexPosInWorldSpace (new Vector2 (tile.m_nCol, tile.m_nRow));
+			end.pos = GetGridIndexPosInWorldSpace (new Vector2 (tile.m_nCol, tile.m_nRow));
 			tile.m_bStableFlag = false;
 			LeanTween.move (tile.gameObject, centre.pos, ShuffleGatherTime).setEase (LeanTweenType.easeInQuad);
 			tileMap.delayShuffle (new object[] { tile, centre, end }, ShuffleGatherTime);
