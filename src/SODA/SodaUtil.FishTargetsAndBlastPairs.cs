@@ -46,7 +46,7 @@ public partial class SodaUtil
 			count = tileList.Count;
 			for (int i = 0; i < count; i++)
 			{
-				tile = tileList[i] as Tile;
+				tile = tileList[i];
 				if (isTileFishTargetEnable(tile))
 				{
 					bFlag = true;
@@ -64,7 +64,7 @@ public partial class SodaUtil
 			count = tileList.Count;
 			for (int i = 0; i < count; i++)
 			{
-				tile = tileList[i] as Tile;
+				tile = tileList[i];
 				if (isTileFishTargetEnable(tile))
 				{
 					bFlag = true;
@@ -83,7 +83,7 @@ public partial class SodaUtil
 			count = tileList.Count;
 			for (int i = 0; i < count; i++)
 			{
-				tile = tileList[i] as Tile;
+				tile = tileList[i];
 				if (isTileFishTargetEnable(tile))
 				{
 					bFlag = true;
@@ -101,7 +101,7 @@ public partial class SodaUtil
 			count = tileList.Count;
 			for (int i = 0; i < count; i++)
 			{
-				tile = tileList[i] as Tile;
+				tile = tileList[i];
 				if (isTileFishTargetEnable(tile))
 				{
 					bFlag = true;
@@ -119,7 +119,7 @@ public partial class SodaUtil
 			count = tileList.Count;
 			for (int i = 0; i < count; i++)
 			{
-				tile = tileList[i] as Tile;
+				tile = tileList[i];
 				if (isTileFishTargetEnable(tile))
 				{
 					bFlag = true;
@@ -138,7 +138,7 @@ public partial class SodaUtil
 			count = tileList.Count;
 			for (int i = 0; i < count; i++)
 			{
-				tile = tileList[i] as Tile;
+				tile = tileList[i];
 				if (isTileFishTargetEnable(tile))
 				{
 					// An elem tile is picked only if its own tag is a level goal, so ordinary
@@ -162,7 +162,7 @@ public partial class SodaUtil
 			count = tileList.Count;
 			for (int i = 0; i < count; i++)
 			{
-				tile = tileList[i] as Tile;
+				tile = tileList[i];
 				if (isTileFishTargetEnable(tile))
 				{
 					bFlag = true;
@@ -180,7 +180,7 @@ public partial class SodaUtil
 			count = tileList.Count;
 			for (int i = 0; i < count; i++)
 			{
-				tile = tileList[i] as Tile;
+				tile = tileList[i];
 				if (isTileFishTargetEnable(tile))
 				{
 					bFlag = true;
@@ -198,7 +198,7 @@ public partial class SodaUtil
 			count = tileList.Count;
 			for (int i = 0; i < count; i++)
 			{
-				tile = tileList[i] as Tile;
+				tile = tileList[i];
 				if (isTileFishTargetEnable(tile))
 				{
 					// Cell keys are row-major: width times row plus column. On a board 9 wide, row
@@ -234,7 +234,7 @@ public partial class SodaUtil
 		count = tileList.Count;
 		for(int i = 0; i < count; i++)
 		{
-			tile = tileList[i] as Tile;
+			tile = tileList[i];
 			if (isTileFishTargetEnable(tile) && tile.m_strTag == "pretzel")
 			{
 				return enumTILETYPE.TileType_ELEM;
@@ -263,7 +263,7 @@ public partial class SodaUtil
 			do
 			{
 				int nRnd = UnityEngine.Random.Range(0, count);
-				tile = tileList[nRnd] as Tile;
+				tile = tileList[nRnd];
 				
 				// Draws are random with repetition, so the retry cap keeps a layer with no
 				// eligible tile from looping forever. The cap is about ten draws per tile: with 4
@@ -292,7 +292,7 @@ public partial class SodaUtil
 			do
 			{
 				int nRnd = UnityEngine.Random.Range(0, count);
-				tile = tileList[nRnd] as Tile;
+				tile = tileList[nRnd];
 				
 				if (nCount > 10 * count)
 				{
@@ -317,7 +317,7 @@ public partial class SodaUtil
 			do
 			{
 				int nRnd = UnityEngine.Random.Range(0, count);
-				tile = tileList[nRnd] as Tile;
+				tile = tileList[nRnd];
 				
 				if (nCount > 10 * count)
 				{
@@ -342,7 +342,7 @@ public partial class SodaUtil
 			do
 			{
 				int nRnd = UnityEngine.Random.Range(0, count);
-				tile = tileList[nRnd] as Tile;
+				tile = tileList[nRnd];
 				
 				if (nCount > 10 * count)
 				{
@@ -367,7 +367,7 @@ public partial class SodaUtil
 			do
 			{
 				int nRnd = UnityEngine.Random.Range(0, count);
-				tile = tileList[nRnd] as Tile;
+				tile = tileList[nRnd];
 				
 				if (nCount > 10 * count)
 				{
@@ -392,7 +392,7 @@ public partial class SodaUtil
 			do
 			{
 				int nRnd = UnityEngine.Random.Range(0, count);
-				tile = tileList[nRnd] as Tile;
+				tile = tileList[nRnd];
 				
 				if (nCount > 10 * count)
 				{
@@ -417,7 +417,7 @@ public partial class SodaUtil
 			do
 			{
 				int nRnd = UnityEngine.Random.Range(0, count);
-				tile = tileList[nRnd] as Tile;
+				tile = tileList[nRnd];
 				
 				if (nCount > 10 * count)
 				{

@@ -1064,8 +1064,6 @@ namespace SODA
                     if (m_nCurGameItemSelRow != nrow || m_nCurGameItemSelCol != ncol)
                     {
                         GameObject goEffect = m_GameItemSelEffect.getEffectGO();
-                        UnityEngine.Vector2 posBefore = SodaUtil.GetGridIndexPosInWorldSpace(
-                            new UnityEngine.Vector2((float)m_nCurGameItemSelCol, (float)m_nCurGameItemSelRow));
                         UnityEngine.Vector2 posDest = SodaUtil.GetGridIndexPosInWorldSpace(
                             new UnityEngine.Vector2(ncol, nrow));
 
@@ -1341,8 +1339,6 @@ namespace SODA
             AudioManager.instance.PlayUseBoostSound();
             this.m_nAutoMatchNum = 0;
             m_fStableTime = 0f;
-            UnityEngine.Vector2 pos = SodaUtil.GetGridIndexPosInWorldSpace(
-                new UnityEngine.Vector2((float)col, (float)row));
             m_GameItemSelEffect.useBoosterItemEffect();
             if (strItemKey == Config.GAMEITEM_KEY[0])
             {
@@ -4820,7 +4816,7 @@ namespace SODA
             tile.m_nRow = nrow;
             tile.m_nCol = ncol;
             tile.m_dirTag = string.Empty;
-            UnityEngine.Vector2 posNet = SodaUtil.GetGridIndexPosInWorldSpace(new UnityEngine.Vector2((float)ncol, (float)nrow));
+            UnityEngine.Vector2 posNet = SodaUtil.GetGridIndexPosInWorldSpace(new UnityEngine.Vector2(ncol, nrow));
             tile.gameObject.transform.position = posNet;
             // The new net terrain is placed hidden. delNetTerrainEffect shows it after 0.25 s so
             // the grow effect plays first. Its target counter goes down by one.
@@ -5107,7 +5103,7 @@ namespace SODA
             yield return new WaitForSeconds(ftime);
             int row = nkey / (int)GetInstance().MapSize.x;
             int col = nkey % (int)GetInstance().MapSize.x;
-            UnityEngine.Vector2 posNewTile = SodaUtil.GetGridIndexPosInWorldSpace(new UnityEngine.Vector2((float)col, (float)row));
+            UnityEngine.Vector2 posNewTile = SodaUtil.GetGridIndexPosInWorldSpace(new UnityEngine.Vector2(col, row));
             SodaUtil.useEffect(posNewTile, enumParticleEffectType.EnumPSEffectType_JAMGROW);
             AudioManager.instance.PlayChocolateGrowSound();
         }
